@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Serializable so these tuning values show and persist in the Inspector.
+/// </summary>
+[System.Serializable]
+public class SetUp
+{
+    [Tooltip("敏感度")]
+    public float sensitivity = 15f;
+    [Tooltip("最大水平移动速度")]
+    public float maxturnSpeed = 35f;
+    [Tooltip("最大垂直傾斜角移动速度")]
+    public float maxTilt = 35f;
+    [Tooltip("位移加成速率")]
+    public float posRate = 1.5f;
+}
