@@ -11,7 +11,7 @@ public class AlertViewManager : MonoBehaviour {
     /// <summary>
     /// Creates a titled dialog on the named canvas. It throws if that canvas is missing.
     /// </summary>
-    public static AlertView ShowAlertView(string title, bool canClose = true, string canvasName = "Canvas") {
+    public static AlertView ShowAlertView(string title = null, bool canClose = true, string canvasName = "Canvas") {
         GameObject alertViewObj =  (GameObject)Instantiate(Resources.Load("AlertView/AlertView"),Vector3.zero,Quaternion.identity);
         alertViewObj.transform.SetParent(GameObject.Find(canvasName).transform);
         alertViewObj.transform.localScale = Vector3.one;
@@ -121,7 +121,7 @@ public static class AlertViewManagerExtension
         selfObj.msg = msg;
         return selfObj;
     }
-    public static AlertView SetCanClose(this AlertView selfObj,bool close)
+    public static AlertView SetCanClose(this AlertView selfObj,bool close = true)
     {
         selfObj.canClose = close;
         return selfObj;

@@ -1,5 +1,3 @@
-using Blockly;
-using Blockly.Xml;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;

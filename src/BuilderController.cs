@@ -191,7 +191,7 @@ public class BuilderController : MonoBehaviour
 	/// cell below is not a Block (Stuff or empty is refused). Only one character exists, so placing
 	/// a new one destroys the old.
 	/// </summary>
-	public bool AddCharacter(Vector3 pos, string name, int rotateY, bool delayInstantiate = false, System.Action OnComplete = null)
+	public bool AddCharacter(Vector3 pos, string name, int rotateY = 0, bool delayInstantiate = false, System.Action OnComplete = null)
 	{
 		pos = telteNia.Helper.FilterPositionToVoxel(pos);
 
@@ -241,14 +241,14 @@ public class BuilderController : MonoBehaviour
 	/// pieces are blocked by other temp pieces, and every piece is blocked by placed cells and
 	/// characters.
 	/// </summary>
-	public bool BuildBlock(Vector3 pos, string name,  int rotateY, bool temp = false, bool delayInstantiate = false)
+	public bool BuildBlock(Vector3 pos, string name,  int rotateY = 0, bool tempModel = false, bool delayInstantiate = false)
 	{
 		pos = telteNia.Helper.FilterPositionToVoxel(pos);
 
 		try
 		{
 			if (GetMapModel(pos) != null ||
-			    (GetTempMapModel(pos) != null && temp) ||
+			    (GetTempMapModel(pos) != null && tempModel) ||
 				GetCharacterModel(pos) != null)
 				return false;
 
@@ -336,7 +336,7 @@ public class BuilderController : MonoBehaviour
 				PlayAnimation(cell);
 			}
 
-            if (temp)
+            if (tempModel)
             {
                 tempCells[(int)pos.x, (int)pos.y, (int)pos.z] = temp2;
                 temp2.cell.name = "temp";

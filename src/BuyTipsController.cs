@@ -1,7 +1,6 @@
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using Blockly;
 public class BuyTipsController : MonoBehaviour
 {
     public Text Count;

@@ -68,7 +68,7 @@ public class EditroHistoryController : MonoBehaviour
         }
         foreach (var item in addCharacter)
         {
-            builderController.AddCharacter(item.position, item.name, item.rotateY, tempModel: false);
+            builderController.AddCharacter(item.position, item.name, item.rotateY);
         }
     }
 

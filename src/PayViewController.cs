@@ -1,11 +1,8 @@
 using UnityEngine;
-using sky.UI;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
-using sky;
-using Const;
 using LitJson;
 
 public class PayViewController : MonoBehaviour

@@ -79,7 +79,7 @@ public class UserInfoView : MonoBehaviour
                 {
                     // User data is cleared before the welcome scene loads.
                     UserManager.Instance.DestoryUser();
-                    GameSceneManager.LoadScene("welcome");
+                    telteNia.GameSceneManager.LoadScene("welcome");
                 });
             }).gameObject;
         }

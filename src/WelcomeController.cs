@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using telteNia;
-using telteNia.U3D.Auto;
 using Spine.Unity;
 
 using UnityEngine;

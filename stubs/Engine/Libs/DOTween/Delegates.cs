@@ -1,0 +1,11 @@
+// Stand-in for DOTween's delegate types (DG.Tweening / DG.Tweening.Core).
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+}
+
+namespace DG.Tweening.Core
+{
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T pNewValue);
+}

@@ -1,0 +1,56 @@
+// Stand-in for DOTween's TweenSettingsExtensions (DG.Tweening): chained settings and callbacks.
+namespace DG.Tweening
+{
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            t.ease = ease;
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            t.delay = delay;
+            return t;
+        }
+
+        // -1 loops for ever; each loop restarts from the start values.
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            t.loops = loops == 0 ? 1 : loops;
+            return t;
+        }
+
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
+        {
+            t.autoKill = autoKillOnCompletion;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onUpdate = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onKill = action;
+            return t;
+        }
+
+        // Adds the tween at the end of the sequence.
+        public static Sequence Append(this Sequence s, Tween t)
+        {
+            s.Place(t, s.duration);
+            return s;
+        }
+    }
+}
