@@ -42,6 +42,32 @@ public abstract class GameTest : IDisposable
         EngineLoop.Reset();
     }
 
+    /// <summary>The canvas that pop-ups, toasts and loading views are put on.</summary>
+    protected static GameObject NewCanvas()
+    {
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<Canvas>();
+        return canvas;
+    }
+
+    /// <summary>
+    /// Signs in as a new guest the way the welcome screen does (POST users, then
+    /// GameManager.GetUserInfo) and runs frames until the lobby opens.
+    /// </summary>
+    protected static void SignInAsGuest()
+    {
+        if (GameObject.Find("Canvas") == null)
+        {
+            NewCanvas();
+        }
+        HttpRequest.Instance.POST("/api/teltenia/users", null, false, (text) =>
+        {
+            UserManager.Instance.token = LitJson.JsonMapper.ToObject(text)["token"].ToString();
+            GameManager.Instance.GetUserInfo();
+        });
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "lobby");
+    }
+
     /// <summary>Runs frames, giving real time to web requests and delays, until cond holds.</summary>
     protected static void RunUntil(Func<bool> cond, int maxFrames = 2000)
     {
