@@ -132,7 +132,7 @@ public class SectionManager : SingletonTemplate<SectionManager>
         int lastsec = int.Parse(ids[0]);
         int lastmap = int.Parse(ids[1]);
 
-        if (SectionIndex[lastsec] == null)
+        if (!SectionIndex.ContainsKey(lastsec))
         {
             AlertViewManager.ShowToast(SingletonTemplate<LanguageManager>.Instance.Get(55), "Canvas");
             return;
