@@ -12,34 +12,19 @@ public class HandbookTests : GameTest
         return sprite;
     }
 
-    static Image NewImage(Transform parent, string name)
+    static T NewUI<T>(Transform parent, string name) where T : Component
     {
         GameObject go = new GameObject(name);
         go.AddComponent<RectTransform>();
         go.transform.SetParent(parent, false);
-        return go.AddComponent<Image>();
-    }
-
-    static Text NewText(Transform parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<Text>();
-    }
-
-    static GameObject NewModel(string name)
-    {
-        GameObject model = new GameObject(name);
-        model.SetActive(false);
-        return model;
+        return go.AddComponent<T>();
     }
 
     static BookManager.HandBookModel Page(string model, string[] font, params BookManager.ImageModel[] images)
     {
         return new BookManager.HandBookModel
         {
-            ObjectModel = NewModel(model),
+            ObjectModel = new GameObject(model),
             ModelVector3 = new[] { new Vector3(0, -50, 0), new Vector3(80, 80, 80), new Vector3(0, 30, 0) },
             Font = font,
             ImageModels = images
@@ -61,17 +46,17 @@ public class HandbookTests : GameTest
         book.enabled = false;
         book.ButtonSprite = buttonSprites;
         book.NoteColor = new[] { Color.gray, Color.white };
-        book.ButtonImageArr = new[] { NewImage(canvas, "Chapter1"), NewImage(canvas, "Chapter2") };
-        book.ButtonNoteText = new[] { NewText(book.ButtonImageArr[0].transform, "Text"), NewText(book.ButtonImageArr[1].transform, "Text") };
-        book.Note = new[] { NewText(canvas, "Title"), NewText(canvas, "Body") };
+        book.ButtonImageArr = new[] { NewUI<Image>(canvas, "Chapter1"), NewUI<Image>(canvas, "Chapter2") };
+        book.ButtonNoteText = new[] { NewUI<Text>(book.ButtonImageArr[0].transform, "Text"), NewUI<Text>(book.ButtonImageArr[1].transform, "Text") };
+        book.Note = new[] { NewUI<Text>(canvas, "Title"), NewUI<Text>(canvas, "Body") };
         book.NoteRect = (RectTransform)book.Note[0].transform;
-        book.Blockshow = (RectTransform)NewImage(canvas, "Blockshow").transform;
-        book.PageImageArr = new[] { NewImage(canvas, "Dot1"), NewImage(canvas, "Dot2"), NewImage(canvas, "Dot3") };
+        book.Blockshow = (RectTransform)NewUI<Image>(canvas, "Blockshow").transform;
+        book.PageImageArr = new[] { NewUI<Image>(canvas, "Dot1"), NewUI<Image>(canvas, "Dot2"), NewUI<Image>(canvas, "Dot3") };
         book.AudioController = audioController;
         book.ImageObjectArr = new Image[5];
         for (int i = 0; i < 5; i++)
         {
-            book.ImageObjectArr[i] = NewImage(canvas, "Picture" + i);
+            book.ImageObjectArr[i] = NewUI<Image>(canvas, "Picture" + i);
         }
         book.ImageObjectRect = new[] { (RectTransform)book.ImageObjectArr[0].transform, (RectTransform)book.ImageObjectArr[2].transform };
         book.HandBookData = new[]
