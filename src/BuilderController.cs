@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using DG.Tweening.Core;
 using LitJson;
@@ -46,7 +47,7 @@ public class BuilderController : MonoBehaviour
 	/// One slot per teleporter number 1..8, at index num-1. An unset slot holds (-1,-1,-1), and odd
 	/// and even neighbours form pairs, so 1 pairs with 2 and 3 with 4.
 	/// </summary>
-	public Vector3[] eventTransfers = new Vector3[8];
+	public Vector3[] eventTransfers = Enumerable.Repeat(new Vector3(-1, -1, -1), 8).ToArray();
 
 	private LevelResourceManager levelResourceMananger;
 

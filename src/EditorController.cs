@@ -513,19 +513,20 @@ public class EditorController : MonoBehaviour
         if (mapModel != null && mapModel.blockCell != null)
         {
             //带Y轴旋转的物件 方块和transfer
+            // Recorded once the turn has finished, so the record holds the new angle.
             mapModel.blockCell.Rotate((v3) =>
             {
                 mapModel.rotateY = (int)(v3.y);
+                editroHistoryController.Record();
             });
-            editroHistoryController.Record();
         }
         else if (characterEventModel != null && characterEventModel.characterCell != null)
         {
             characterEventModel.characterCell.RotateToNext((v3) =>
             {
                 characterEventModel.rotateY = (int)(v3.y);
+                editroHistoryController.Record();
             });
-            editroHistoryController.Record();
         }
     }
 
