@@ -88,11 +88,6 @@ public class EditorTests : GameTest
         return Named(Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), name);
     }
 
-    static Text Label(GameObject parent, string name)
-    {
-        return Prefab(name, parent, typeof(Text)).GetComponent<Text>();
-    }
-
     static T[] Configured<T>(string file, Func<string, T> make)
     {
         string json = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Config", file));
@@ -195,9 +190,9 @@ public class EditorTests : GameTest
         GameObject item = Prefab("EditorUIItem", null, typeof(Toggle), typeof(EditorUIItem));
         EditorUIItem itemView = item.GetComponent<EditorUIItem>();
         itemView.toggle = item.GetComponent<Toggle>();
-        itemView.titleLabel = Label(item, "Title");
+        itemView.titleLabel = Prefab("Title", item, typeof(Text)).GetComponent<Text>();
         itemView.iconImage = Prefab("Image", item, typeof(Image)).GetComponent<Image>();
-        itemView.countLabel = Label(Prefab("Badge", item), "Count");
+        itemView.countLabel = Prefab("Count", Prefab("Badge", item), typeof(Text)).GetComponent<Text>();
         s.ui.editorUIPrefab = item;
         s.ui.editorUILinePrefab = Prefab("Line", null, typeof(Text));
         s.ui.editorUIGridPrefab = Prefab("Grid");
@@ -212,6 +207,11 @@ public class EditorTests : GameTest
         editorObject.SetActive(true);
         EngineLoop.Frames(2);
         return s;
+    }
+
+    static string LevelFile(string name)
+    {
+        return Path.Combine(Application.streamingAssetsPath, "Levels", name + ".json");
     }
 
     static EditorScene OpenUserEditor()
@@ -384,5 +384,141 @@ public class EditorTests : GameTest
         Assert.Equal("Event_Transfer_1", s.builder.currentBuildName);
         Assert.Equal("Event_Transfer_1", s.Item("Event_Transfer_1").iconImage.sprite.name);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    // J17 save and load (User): Save writes Levels/<name>.json into the data folder; Reload by
+    // name rebuilds it with its name, usable blocks and a fresh history. An empty name and an
+    // unknown level show their alerts.
+    [Fact]
+    public void SaveAndLoadUserLevelRoundTrip()
+    {
+        EditorScene s = OpenUserEditor();
+        string name = "editor-test-" + Guid.NewGuid().ToString("N"), file = LevelFile(name);
+        try
+        {
+            BuildRow(s);
+            s.Pick("Block_Color_Red");
+            s.Drag(new Vector3(2, -1, 3));
+            s.Mode("ROTATE");
+            s.Drag(new Vector3(2, 0, 3));
+            EngineLoop.Frames(10);
+            s.Drag(new Vector3(3, 0, 1));
+            EngineLoop.Frames(10);
+            s.level.blockToggles.First(t => t.name == "jump").isOn = true;
+            s.level.blockToggles.First(t => t.name == "if").isOn = true;
+            s.level.filename.text = "";
+            s.editor.Reload();
+            Assert.Equal("输入关卡配置文件名", UnityEngine.Object.FindObjectOfType<AlertView>().msg);
+
+            s.level.filename.text = name;
+            s.editor.Save();
+            GameModel saved = GameModel.LoadFromJson(File.ReadAllText(file));
+            Assert.Equal(name, saved.name);
+            Assert.Equal(new List<string> { "jump", "if" }, saved.canUseBlocks);
+            Assert.Equal(new List<string> { "Red" }, saved.blockCheck);
+            Assert.Equal(5, saved.blocks.Count);
+            Assert.Equal(new Vector3(3, 1, 1), saved.characters.Single().position);
+
+            s.level.blockToggles.First(t => t.name == "jump").isOn = false;
+            s.Mode("DESTORY");
+            s.Drag(new Vector3(1, 0, 1), new Vector3(3, 1, 1));
+            s.editor.Reload();
+            RunUntil(() => !s.history.previousButton.interactable && s.builder.characters.Count == 1);
+            EngineLoop.Frames(100);
+
+            GameModel loaded = s.editor.SetupGameMode();
+            Assert.Equal(JsonUtility.ToJson(saved.blocks.OrderBy(m => m.positionString).ToList()),
+                JsonUtility.ToJson(loaded.blocks.OrderBy(m => m.positionString).ToList()));
+            Assert.Equal(90, s.builder.characters.Single().rotateY);
+            Assert.Equal(90, s.Cell(2, 0, 3).rotateY);
+            Assert.Equal(MapModel.Type.Red, s.Cell(2, 0, 3).type);
+            Assert.True(s.level.blockToggles.First(t => t.name == "jump").isOn);
+            Assert.Equal(name, s.level.GetLevelName());
+
+            s.level.filename.text = "no-such-level";
+            s.editor.Reload();
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<AlertView>().Any(a => a.msg == "关卡不存在"));
+            Assert.Equal(5, s.builder.GetAllCells().Count);
+            Assert.Empty(EngineLoop.Errors);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    // J17 save and load (Official): Save uploads the level through UploadManager to the server
+    // stand-in's storage; Reload by the uploaded file's URL rebuilds it.
+    [Fact]
+    public void OfficialLevelUploadedAndLoadedByUrl()
+    {
+        EditorScene s = OpenEditor(new EditorRequireModel { type = EditorRequireModel.EditorForWho.Official });
+        Assert.True(s.level.OfficialMode.activeSelf);
+        StringWriter log = new StringWriter();
+        Server.Log = log;
+        try
+        {
+            BuildRow(s);
+            s.level.filename.text = "3-1";
+            s.editor.Save();
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == "云端保存成功!"));
+            string key = log.ToString().Split('\n').Select(l => l.Trim())
+                .Single(l => l.StartsWith("PUT /qiniu/upload/")).Split(' ')[1].Substring("/qiniu/upload/".Length);
+            Assert.StartsWith("teltenia/consumer-config-101", key);
+
+            s.Mode("DESTORY");
+            s.Drag(new Vector3(1, 0, 1), new Vector3(3, 1, 1));
+            s.level.filename.text = "https://static.zendenix.cn/" + key;
+            s.editor.Reload();
+            RunUntil(() => s.builder.characters.Count == 1 && s.level.GetLevelName() == "3-1");
+            Assert.Equal(4, s.builder.GetAllCells().Count);
+            Assert.Equal("Event_Start", s.Cell(1, 1, 1).name);
+        }
+        finally
+        {
+            Server.Log = null;
+        }
+    }
+
+    // J17 test-play: Next refuses while no character stands on the map; with one it hands the
+    // level to "telteNia" in the Test state (the play side is J14's).
+    [Fact]
+    public void NextOpensPlaySceneWithTheLevel()
+    {
+        EditorScene s = OpenUserEditor();
+        string name = "editor-test-" + Guid.NewGuid().ToString("N"), file = LevelFile(name);
+        try
+        {
+            s.level.filename.text = name;
+            s.level.blockToggles[0].isOn = true;
+            s.level.blockToggles[3].isOn = true;
+            s.Pick("Block_Forest_Grass_B");
+            s.Drag(new Vector3(1, -1, 1), new Vector3(2, -1, 1));
+            s.editor.Next();
+            EngineLoop.Frames(5);
+            Assert.Equal("请将角色放置在起点方块上", UnityEngine.Object.FindObjectOfType<AlertView>().msg);
+            Assert.Equal("mapEditor", SceneManager.GetActiveScene().name);
+
+            s.Pick("Event_Start");
+            s.Drag(new Vector3(1, 0, 1));
+            s.Pick("Event_Character_1");
+            s.Drag(new Vector3(2, 0, 1));
+            EngineLoop.Frames(100);
+            s.editor.Next();
+            RunUntil(() => SceneManager.GetActiveScene().name == "telteNia");
+
+            telteNiaRequireModel request = (telteNiaRequireModel)GameSceneManager.GetCurrentSceneObject();
+            Assert.Equal(EditorRequireModel.EditorForWho.User, request.editorMode);
+            Assert.Equal(name, request.levelConfig.name);
+            Assert.Equal(3, request.levelConfig.blocks.Count);
+            Assert.Equal("(2.0, 1.0, 1.0)", request.levelConfig.characters.Single().positionString);
+            Assert.Equal(new List<string> { "Red", "Blue" }, request.levelConfig.blockCheck);
+            Assert.Equal(new List<string> { "move", "jump" }, request.levelConfig.canUseBlocks);
+            Assert.True(File.Exists(file));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 }
