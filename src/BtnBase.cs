@@ -12,7 +12,7 @@ public class BtnBase : MonoBehaviour
         chips
     }
     
-    public void BuyHandller(PaySkinSetting pay, bool needSelet, GameObject view = null)
+    public void BuyHandller(PaySkinSetting pay, bool needSelet, GameObject view = null, System.Action bought = null)
     {
         SingletonTemplate<ShopManager>.Instance.PostBuySkin(nShopScene.CurrentSkinModel.id, () =>
         {
@@ -28,6 +28,11 @@ public class BtnBase : MonoBehaviour
             if (view != null)
             {
                 view.GetComponent<AlertView>().close();
+            }
+
+            if (bought != null)
+            {
+                bought();
             }
         }, () =>
         {

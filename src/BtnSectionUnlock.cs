@@ -23,15 +23,16 @@ public class BtnSectionUnlock : BtnBase
         if (SingletonTemplate<SectionManager>.Instance.ownStars >= SingletonTemplate<SectionManager>.Instance.SectionIndex[skin.unlockParam].passStar)
         {
             PaySkinSetting ps = new PaySkinSetting(BtnBase.Currency.none, skin.price);
-            BuyHandller(ps, false, null);
-            ShopSceneManager.Instance.shopScene.HandlerCurrentSkin(skin); //解锁后实时刷新当前皮肤
+            // The buttons are refreshed once the server has unlocked it (status 4), not before, which
+            // would call back here while the status is still 8.
+            BuyHandller(ps, false, null, () => ShopSceneManager.Instance.shopScene.HandlerCurrentSkin(skin)); //解锁后实时刷新当前皮肤
         }
         else
         {
             unlockText.text = SingletonTemplate<LanguageManager>.Instance.Get(112);   //通过[9]关解锁
         }
 
-        // Shown in both cases: after unlocking, or with the hint text.
+        // Shown in both cases: while the unlock is sent, or with the hint text.
         gameObject.SetActive(true);
     }
 

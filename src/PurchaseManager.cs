@@ -158,7 +158,9 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
                 },
                 (error, message) =>
                 {
-                    AlertViewManager.ShowToast(message, "Canvas").SetDestoryAction(() =>
+                    // HttpRequest hands a message only with a 401 (it has toasted the server's own
+                    // already); a null one gave no toast to wait on, so the retry never came.
+                    AlertViewManager.ShowToast(message ?? SingletonTemplate<LanguageManager>.Instance.Get(95), "Canvas").SetDestoryAction(() =>
                     {
                         AlertViewManager.ShowConfirmView(
                             SingletonTemplate<LanguageManager>.Instance.Get(98),
