@@ -69,7 +69,7 @@ public class GameManager : SingletonTemplate<GameManager> {
 			Debug.Log(error);
 			// A failed user request drops the saved login and returns to the welcome scene.
 			PlayerPrefs.DeleteKey("username");
-				SceneManager.LoadScene("welcome");
+				telteNia.GameSceneManager.LoadScene("welcome");
 			AlertViewManager.ShowToast (message, "Canvas");
 		});
 		return;
