@@ -86,6 +86,28 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The engine makes components whatever constructors the script declares; one with only
+        /// constructors that take arguments is made through one of them with default arguments, so
+        /// field initializers still run.
+        /// </summary>
+        internal static Component NewComponent(Type type)
+        {
+            System.Reflection.ConstructorInfo[] ctors = type.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            System.Reflection.ConstructorInfo ctor = ctors.Length == 0 ? null : ctors[0];
+            if (ctor == null || type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                return (Component)Activator.CreateInstance(type, true);
+            }
+            System.Reflection.ParameterInfo[] ps = ctor.GetParameters();
+            object[] args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+            {
+                args[i] = ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
+            }
+            return (Component)ctor.Invoke(args);
+        }
+
         internal void SetActiveRaw(bool value)
         {
             m_Active = value;
@@ -127,7 +149,7 @@ namespace UnityEngine
             {
                 EnsureRectTransform();
             }
-            Component c = (Component)Activator.CreateInstance(componentType, true);
+            Component c = NewComponent(componentType);
             c.AttachTo(this);
             ComponentList.Add(c);
             if (IsLive)

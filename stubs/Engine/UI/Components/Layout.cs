@@ -1,6 +1,6 @@
 // Stand-in for the game engine's UI layout (UnityEngine.UI layout groups, ContentSizeFitter,
-// LayoutElement, LayoutRebuilder, LayoutUtility; RectOffset): layout groups hold their settings and do
-// not place children; a rebuild sizes each ContentSizeFitter's rect to its preferred size, measured from
+// LayoutElement, LayoutRebuilder, LayoutUtility; RectOffset): layout groups hold their settings; only a
+// VerticalLayoutGroup places children (stacked top-down, each frame); a rebuild sizes each ContentSizeFitter's rect to its preferred size, measured from
 // its Text or Image.
 using System;
 using System.Collections.Generic;
@@ -105,6 +105,30 @@ namespace UnityEngine.UI
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        /// <summary>
+        /// The layout pass of each frame: active children are stacked from the top of this rect in
+        /// sibling order, each by its height plus spacing (x and size are left as they are).
+        /// </summary>
+        void LateUpdate()
+        {
+            RectTransform rt = transform as RectTransform;
+            if (rt == null)
+            {
+                return;
+            }
+            float y = rt.rect.yMax - padding.top;
+            foreach (Transform child in transform)
+            {
+                RectTransform c = child as RectTransform;
+                if (c == null || !child.gameObject.activeSelf)
+                {
+                    continue;
+                }
+                float h = c.rect.height;
+                c.localPosition = new Vector3(c.localPosition.x, y - h * (1f - c.pivot.y), c.localPosition.z);
+                y -= h + spacing;
+            }
+        }
     }
 
     public class GridLayoutGroup : LayoutGroup

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's Physics: rays against enabled colliders' world boxes (nearest hit), and
 // trigger contacts. On EngineLoop.OnFrame every pair of enabled colliders on active objects is checked:
-// when their world boxes start to overlap and one is a trigger, OnTriggerEnter(Collider other) is sent
+// when their world boxes start to overlap, one is a trigger and one has a Rigidbody, OnTriggerEnter(Collider other) is sent
 // to the MonoBehaviours of both objects; OnTriggerExit when they stop overlapping.
 using System;
 using System.Collections.Generic;
@@ -173,7 +173,9 @@ namespace UnityEngine
                 {
                     Collider a = colliders[i];
                     Collider b = colliders[j];
-                    if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject)
+                    // As in the engine, a trigger contact needs a Rigidbody on one of the two.
+                    if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject
+                        || (a.attachedRigidbody == null && b.attachedRigidbody == null))
                     {
                         continue;
                     }
