@@ -43,13 +43,16 @@ public sealed class PlayScene
     }
 
     /// <summary>Opens a level by id ("1-2"), as ResultController.Next hands it on.</summary>
-    public static PlayScene Open(string level)
+    public static PlayScene Open(string level, bool untilLoaded = true)
     {
-        return Open(new telteNiaRequireModel { level = level });
+        return Open(new telteNiaRequireModel { level = level }, untilLoaded);
     }
 
-    /// <summary>Opens the scene with the given model (the editor's Test mode sets levelConfig).</summary>
-    public static PlayScene Open(telteNiaRequireModel model)
+    /// <summary>
+    /// Opens the scene with the given model (the editor's Test mode sets levelConfig); with
+    /// untilLoaded false it returns once the scene's objects stand, without waiting for the level.
+    /// </summary>
+    public static PlayScene Open(telteNiaRequireModel model, bool untilLoaded = true)
     {
         Access.SignIn();
         GameManager.Instance.StartCoroutine(LanguageManager.Instance.LoadData());
@@ -57,7 +60,11 @@ public sealed class PlayScene
         Access.Run(() => SceneManager.GetActiveScene().name == "telteNia");
         PlayScene scene = new PlayScene();
         scene.Build();
-        Access.Run(() => scene.Config.LoadComplete);
+        if (untilLoaded)
+        {
+            Access.Run(() => scene.Config.LoadComplete);
+            EngineLoop.Frame();
+        }
         return scene;
     }
 
@@ -77,8 +84,50 @@ public sealed class PlayScene
         }
     }
 
+    /// <summary>
+    /// Drags a block (a toolbox button or a block in a panel) with one finger to the screen point
+    /// `to` and lifts it there, doing what the event system does: begin-drag on the block, pointer
+    /// exit when a toolbox finger leaves its button, drag enter/leave on the panels under the
+    /// finger (`over` and the panels around it; null = outside every panel), drag and end-drag.
+    /// </summary>
+    public void Drag(ToolboxItem block, Vector2 to, CodePanel over)
+    {
+        PointerEventData e = new PointerEventData(EventSystem.current);
+        Vector2 from = block.transform.position;
+        Input.SetTouches(new Touch(0, from, TouchPhase.Began));
+        block.OnPointerDown(e);
+        block.OnBeginDrag(e);
+        block.OnPointerExit(e);
+        EngineLoop.Frame();
+        foreach (CodePanel panel in StartBtn.targetPanels.ToArray())
+        {
+            if (panel.draggingInCurrentPanel)
+            {
+                panel.HandleDragLeave();
+            }
+        }
+        for (CodePanel panel = over; panel != null; panel = panel.parentCodePanel)
+        {
+            panel.HandleDragEnter();
+        }
+        Input.SetTouches(new Touch(0, to, TouchPhase.Moved, to - from));
+        block.OnDrag(e);
+        EngineLoop.Frame();
+        Input.SetTouches(new Touch(0, to, TouchPhase.Ended));
+        block.OnEndDrag(e);
+        Input.SetTouches();
+        EngineLoop.Frames(2);
+    }
+
+    /// <summary>The screen point between two blocks of a panel (or just below one).</summary>
+    public static Vector2 Between(ToolboxItem upper, ToolboxItem lower)
+    {
+        Vector3 a = upper.transform.position;
+        return lower == null ? new Vector2(a.x, a.y - BlockItemData.height) : new Vector2(a.x, (a.y + lower.transform.position.y) / 2);
+    }
+
     /// <summary>The block objects shown in a panel, top to bottom.</summary>
-    public static List<ToolboxItem> Blocks(CodePanel panel)
+    public static List<ToolboxItem> Blocks(Component panel)
     {
         List<ToolboxItem> items = new List<ToolboxItem>();
         foreach (Transform child in panel.transform)
@@ -312,7 +361,6 @@ public sealed class PlayScene
     static T Item<T>(string name, Transform parent, GuideManager guide) where T : GuideBaseItem
     {
         GameObject go = Node(name, parent, typeof(Image), typeof(T));
-        go.SetActive(false);
         T item = go.GetComponent<T>();
         item.m_GuideManager = guide;
         return item;
