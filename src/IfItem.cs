@@ -22,7 +22,8 @@ public class IfItem : ToolboxItem
         ShowButton.onClick.AddListener(showBtnSelect);
         if (btnSelect != null)
         {
-            // Applies the stored condition to a popup that already exists.
+            // Applies the stored condition to a popup that already exists, for this block.
+            btnSelect.parentBlock = this;
             btnSelect.selectionClick(item.parameters);
         }
         // 工具栏展示的积木块，隐藏选择按钮
