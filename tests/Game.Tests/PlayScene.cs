@@ -284,6 +284,14 @@ public sealed class PlayScene
         ButtonPanel.m_levelLabel = Node("LevelLabel", buttonPanelObj.transform, typeof(Text)).GetComponent<Text>();
         ButtonPanel.levelText = Node("LevelText", buttonPanelObj.transform, typeof(Text)).GetComponent<Text>();
 
+        // The speed button's clicks: the speed, then its icon.
+        SpeedBtn speed = StartBtn.m_buttonArr[3].gameObject.AddComponent<SpeedBtn>();
+        Node("Image", speed.transform, typeof(Image));
+        speed.speed1Icon = Sprite("speed1");
+        speed.speed2Icon = Sprite("speed2");
+        StartBtn.m_buttonArr[3].onClick.AddListener(ButtonPanel.OnSpeedClick);
+        StartBtn.m_buttonArr[3].onClick.AddListener(speed.toggleSpeedBtnIcon);
+
         GameObject taskObj = Node("TaskPanel", ui, typeof(telteNiaTaskPanel));
         TaskPanel = taskObj.GetComponent<telteNiaTaskPanel>();
         TaskPanel.taskTexts = new Text[3];

@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Running a program (J12), reset and speed (J13), and the rules of the run.</summary>
+public class RunTests : GameTest
+{
+    static BoxCharacter Character(PlayScene scene)
+    {
+        return scene.Builder.characters[0].characterCell;
+    }
+
+    static BoxChip Chip(PlayScene scene, float x, float y, float z)
+    {
+        return scene.Builder.GetMapModel(new Vector3(x, y, z)).chipCell;
+    }
+
+    static List<string> Triggers(PlayScene scene)
+    {
+        return Character(scene).animator.animator.TriggerLog;
+    }
+
+    static void Start(PlayScene scene)
+    {
+        EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
+    }
+
+    /// <summary>Runs until the run has ended, won (success) or lost (reset icon).</summary>
+    static void RunToEnd(PlayScene scene)
+    {
+        RunUntil(() => scene.StartBtn.CheckState(RunStateType.reset));
+    }
+
+    [Fact]
+    public void RunsProgramToWin()
+    {
+        PlayScene scene = PlayScene.Open("1-3");
+        Start(scene);
+        Assert.Contains(Object.FindObjectsOfType<ToastView>(), t => t.content == LanguageManager.Instance.Get(59));
+        Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
+
+        scene.Tap("move", "rotate R", "move", "move");
+        List<int> lit = new List<int>();
+        start_btn.OnHightLightChangeEvent onLit = lit.Add;
+        start_btn.OnHightLightChange += onLit;
+        try
+        {
+            Start(scene);
+            Assert.True(scene.StartBtn.CheckState(RunStateType.isRunning));
+            Assert.False(start_btn.IsCanDrag);
+            RunToEnd(scene);
+        }
+        finally
+        {
+            start_btn.OnHightLightChange -= onLit;
+        }
+
+        // The End is picked by touch as the last move comes in.
+        Assert.True(Chip(scene, 2, 1, 2).isPicked);
+        Assert.True(Chip(scene, 3, 1, 2).isPicked);
+        RunUntil(() => Character(scene).transform.localPosition == new Vector3(3, 1, 2));
+        Assert.Equal(scene.Main.blockList.Select(b => b.blockID).Append(1), lit);
+        Assert.All(scene.StartBtn.m_buttonArr, b => Assert.False(b.interactable));
+        GameRecordController record = scene.Workspace.GameRecordController;
+        Assert.Equal("{\"move\":3,\"left\":0,\"right\":1,\"jump\":0}", record.GetActionsData().ToJson());
+        Assert.Equal(3, (int)record.GetBlocklysData()["move"]);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void LosesAtWallThenStopsWhileRunning()
+    {
+        PlayScene scene = PlayScene.Open("1-2");
+        scene.Tap("move", "move", "move");
+        Start(scene);
+        RunToEnd(scene);
+
+        // The second and third moves bump into the step: the program ends off the End.
+        Assert.Equal(new Vector3(1, 1, 2), Character(scene).transform.localPosition);
+        Assert.Equal(new[] { "walk", "walk_error_wall", "walk_error_wall", "failure" },
+            Triggers(scene).Where(t => t != "in" && t != "look_around_idle"));
+        Assert.False(Chip(scene, 1, 2, 4).isPicked);
+        Assert.True(scene.Guide.gameObject.activeSelf);
+        Assert.True(start_btn.IsCanDrag);
+
+        // Start on the reset icon rebuilds the world and keeps the program.
+        Start(scene);
+        Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
+        RunUntil(() => Character(scene).animator != null);
+        Assert.Equal(new Vector3(1, 1, 1), Character(scene).transform.localPosition);
+        Assert.Equal(3, scene.StartBtn.blocksAmount());
+
+        // Start while running stops the run.
+        Start(scene);
+        EngineLoop.Frames(10);
+        Start(scene);
+        Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
+        EngineLoop.Frames(100);
+        Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
+        Assert.Equal(new Vector3(1, 1, 1), Character(scene).transform.localPosition);
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
