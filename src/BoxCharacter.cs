@@ -79,6 +79,8 @@ public class BoxCharacter : MonoBehaviour
                 
                 currentModelMaterial = characterModel.transform.GetComponentInChildren<Renderer>();
                 animator = characterModel.GetComponent<BoxCharacterAnimator>();
+                // The model follows the speed button from here on.
+                animator.InitAnimationData();
 
 
                 characterModel.transform.localEulerAngles = Vector3.zero;

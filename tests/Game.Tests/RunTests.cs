@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Running a program (J12), reset and speed (J13), and the rules of the run.</summary>
@@ -100,5 +101,48 @@ public class RunTests : GameTest
         Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
         Assert.Equal(new Vector3(1, 1, 1), Character(scene).transform.localPosition);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ResetsAndTogglesSpeed()
+    {
+        GameController.gameSpeed = 1;
+        try
+        {
+            PlayScene scene = PlayScene.Open("1-3");
+            scene.Tap("rotate L", "move");
+            Start(scene);
+            RunToEnd(scene);
+            // The move would leave the map: the character stays, and the run is lost.
+            Assert.Equal(new Vector3(1, 1, 1), Character(scene).transform.localPosition);
+            Assert.Contains("walk_error", Triggers(scene));
+
+            Button speed = scene.StartBtn.m_buttonArr[3];
+            speed.onClick.Invoke();
+            Assert.Equal(2, GameController.gameSpeed);
+            Assert.Equal("speed2", speed.transform.Find("Image").GetComponent<Image>().sprite.name);
+            Assert.Equal(2, Character(scene).animator.animator.speed);
+
+            // Reset: the world is rebuilt from the level, the state is ready, the program cleared.
+            BoxCharacter old = Character(scene);
+            scene.ResetBtn.ResetBtnClick();
+            Assert.True(scene.StartBtn.CheckState(RunStateType.isReady));
+            Assert.Equal(0, scene.StartBtn.blocksAmount());
+            Assert.Equal("0", scene.BlockUsed.GetComponentInChildren<Text>().text);
+            RunUntil(() => Character(scene) != old && Character(scene).faceVector == Vector3.forward);
+            Assert.Equal(new Vector3(1, 1, 1), Character(scene).transform.localPosition);
+            Assert.False(Chip(scene, 2, 1, 2).isPicked);
+            Assert.Equal(2, Character(scene).animator.animator.speed);
+
+            speed.onClick.Invoke();
+            Assert.Equal(1, GameController.gameSpeed);
+            Assert.Equal("speed1", speed.transform.Find("Image").GetComponent<Image>().sprite.name);
+            Assert.Equal(1, Character(scene).animator.animator.speed);
+            Assert.Empty(EngineLoop.Errors);
+        }
+        finally
+        {
+            GameController.gameSpeed = 1;
+        }
     }
 }
