@@ -145,4 +145,85 @@ public class RunTests : GameTest
             GameController.gameSpeed = 1;
         }
     }
+
+    [Fact]
+    public void TeleportsBetweenPairedTransfers()
+    {
+        PlayScene scene = PlayScene.Open("2-3");
+        Assert.Equal(new Vector3(5, 0, 1), scene.Builder.GetMapModel(new Vector3(1, 0, 3)).relation);
+        Assert.Equal(new Vector3(1, 0, 3), scene.Builder.GetMapModel(new Vector3(5, 0, 1)).relation);
+
+        // repeat (twice) { move, move }: the second move lands on transfer 1, which sends the
+        // character to transfer 2, and two more moves reach the End.
+        scene.Tap("repeat");
+        PlayScene.Inner(PlayScene.Blocks(scene.Main)[0]).GetComponent<Button>().onClick.Invoke();
+        scene.Tap("move", "move");
+        Start(scene);
+        RunToEnd(scene);
+        Assert.True(Chip(scene, 5, 1, 3).isPicked);
+        Assert.Equal(1, (int)scene.Workspace.GameRecordController.GetBehaviorData()["transfer"]);
+        Assert.Equal(1, (int)scene.Workspace.GameRecordController.GetBlocklysData()["loop"]);
+        Assert.Equal(4, (int)scene.Workspace.GameRecordController.GetActionsData()["move"]);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void EndOpensOnlyOnceChipsArePicked()
+    {
+        PlayScene scene = PlayScene.Open("1-3");
+        // The End moved onto the first step, before the chip.
+        scene.Config.gameModel.blocks.Find(b => b.name == "Event_End").position = new Vector3(1, 1, 2);
+        scene.ResetBtn.ResetBtnClick(false);
+        RunUntil(() => Character(scene).faceVector == Vector3.forward);
+        BoxChip end = Chip(scene, 1, 1, 2);
+        Assert.False(end.isActive);
+
+        scene.Tap("move", "rotate R", "move", "move");
+        Start(scene);
+        RunToEnd(scene);
+        Assert.Equal(1, (int)scene.Workspace.GameRecordController.GetBehaviorData()["unactiveEnd"]);
+        Assert.True(Chip(scene, 2, 1, 2).isPicked);
+        Assert.True(end.isActive);
+        Assert.False(end.isPicked);
+        Assert.Contains("failure", Triggers(scene));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void ChecksStandingColourAndTurns()
+    {
+        PlayScene scene = PlayScene.Open("2-2");
+        BoxCharacter box = Character(scene);
+        // if_stand_in: condition 0 is Red, 1 is Blue; plain ground and no ground are neither.
+        var cases = new (Vector3 at, bool red, bool blue)[]
+        {
+            (new Vector3(1, 1, 3), true, false), (new Vector3(1, 1, 2), false, true),
+            (new Vector3(1, 1, 1), false, false), (new Vector3(0, 1, 0), false, false),
+        };
+        foreach (var c in cases)
+        {
+            box.transform.localPosition = c.at;
+            Assert.Equal(c.red, scene.Game.CheckIfStandIn(0, 0));
+            Assert.Equal(c.blue, scene.Game.CheckIfStandIn(0, (MapModel.Type)1));
+        }
+        box.transform.localPosition = new Vector3(1, 1, 1);
+
+        // Turns: each block is lit before it runs, so the facing is read there.
+        scene.Tap("rotate L", "rotate L", "rotate R", "rotate R", "rotate R", "rotate R");
+        List<Vector3> faces = new List<Vector3>();
+        start_btn.OnHightLightChangeEvent onLit = (id) => faces.Add(box.faceVector);
+        start_btn.OnHightLightChange += onLit;
+        try
+        {
+            Start(scene);
+            RunToEnd(scene);
+        }
+        finally
+        {
+            start_btn.OnHightLightChange -= onLit;
+        }
+        Assert.Equal(new[] { Vector3.forward, Vector3.left, Vector3.back, Vector3.left, Vector3.forward, Vector3.right, Vector3.back }, faces);
+        Assert.Equal("{\"move\":0,\"left\":2,\"right\":4,\"jump\":0}", scene.Workspace.GameRecordController.GetActionsData().ToJson());
+        Assert.Empty(EngineLoop.Errors);
+    }
 }
