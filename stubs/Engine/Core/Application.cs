@@ -22,24 +22,9 @@ namespace UnityEngine
             get { return EngineSettings.DataPath; }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
         public static RuntimePlatform platform
         {
             get { return EngineSettings.Platform; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
         }
 
         public static bool isPlaying
@@ -58,8 +43,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         /// <summary>Records the URL in EngineSettings.OpenedUrls (no browser here).</summary>
         public static void OpenURL(string url)
@@ -90,17 +73,11 @@ namespace UnityEngine
             get { return EngineSettings.ScreenHeight; }
         }
 
-        public static float dpi
-        {
-            get { return 160f; }
-        }
-
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public static class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's coroutines and yield instructions (UnityEngine): YieldInstruction,
-// WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile,
+// WaitForSeconds, WaitForEndOfFrame,
 // CustomYieldInstruction, Coroutine, AsyncOperation, ResourceRequest, and the scheduler that steps
 // them once per frame (EngineLoop).
 using System;
@@ -27,10 +27,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -50,59 +46,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
-    /// <summary>Waits in real (unscaled wall-clock) seconds.</summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly Stopwatch watch = Stopwatch.StartNew();
-
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return watch.Elapsed.TotalSeconds < waitTime; }
-        }
-
-        public override void Reset()
-        {
-            watch.Restart();
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private Action<AsyncOperation> m_Completed;
@@ -115,8 +58,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
 
         public float progress { get; internal set; }
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; }
 

@@ -16,11 +16,6 @@ namespace UnityEngine
             Write("Log", message);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("Log", string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning", message);
@@ -31,11 +26,6 @@ namespace UnityEngine
             Write("Warning", message);
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write("Warning", string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Write("Error", message);
@@ -44,11 +34,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context)
         {
             Write("Error", message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("Error", string.Format(format, args));
         }
 
         public static void LogException(Exception exception)

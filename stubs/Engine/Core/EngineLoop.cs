@@ -26,12 +26,6 @@ namespace UnityEngine
         /// <summary>Raised at the end of Reset, for stand-ins that keep their own state (tweens, requests).</summary>
         public static event Action OnReset;
 
-        /// <summary>Sends OnApplicationPause(paused) to every live script on an active object.</summary>
-        public static void SendApplicationPause(bool paused)
-        {
-            LifeCycle.Broadcast("OnApplicationPause", paused);
-        }
-
         /// <summary>The context that queues posted continuations for the next frame.</summary>
         public static readonly FrameSynchronizationContext Context = new FrameSynchronizationContext();
 
@@ -356,12 +350,6 @@ namespace UnityEngine
         public override SynchronizationContext CreateCopy()
         {
             return this;
-        }
-
-        /// <summary>Number of callbacks waiting for the next frame.</summary>
-        public int Pending
-        {
-            get { return queue.Count; }
         }
 
         /// <summary>Runs the callbacks queued before this call; ones they post wait for the next frame.</summary>

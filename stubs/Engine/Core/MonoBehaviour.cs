@@ -52,11 +52,6 @@ namespace UnityEngine
             Coroutines.Stop(this, c => c.MethodName == methodName);
         }
 
-        public void StopAllCoroutines()
-        {
-            Coroutines.StopAll(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Invokes.Add(this, methodName, time, -1f);

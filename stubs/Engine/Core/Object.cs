@@ -19,11 +19,6 @@ namespace UnityEngine
             set { m_Name = value ?? ""; }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return IsDestroyed ? "null" : name + " (" + GetType().FullName + ")";

@@ -127,21 +127,11 @@ namespace UnityEngine
             return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Dictionary<string, object> all = Values;
             all.Remove(key);
             Write(all);
-        }
-
-        public static void DeleteAll()
-        {
-            Write(new Dictionary<string, object>());
         }
     }
 }

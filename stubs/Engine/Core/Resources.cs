@@ -76,17 +76,6 @@ namespace UnityEngine
             return request;
         }
 
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
-        }
-
         internal static void ClearCache()
         {
             cache.Clear();

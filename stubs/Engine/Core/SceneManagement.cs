@@ -32,29 +32,6 @@ namespace UnityEngine.SceneManagement
             get { return EngineSettings.BuildScenes.IndexOf(name); }
         }
 
-        public bool isLoaded
-        {
-            get { return !string.IsNullOrEmpty(m_Name); }
-        }
-
-        public bool IsValid()
-        {
-            return !string.IsNullOrEmpty(m_Name);
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.LiveObjects)
-            {
-                if (!go.IsDestroyed && go.transform.parent == null && !go.KeepOnLoad)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots.ToArray();
-        }
-
         public static bool operator ==(Scene a, Scene b)
         {
             return a.name == b.name;

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Time (UnityEngine): game time advances by a fixed step per frame
-// (EngineLoop.FixedDeltaTime, scaled by timeScale); realtimeSinceStartup is the wall clock.
+// (EngineLoop.FixedDeltaTime, scaled by timeScale).
 using System;
 using System.Diagnostics;
 
@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public static class Time
     {
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
         internal static double timeD;
         internal static double unscaledTimeD;
         private static float m_TimeScale = 1f;
@@ -23,30 +22,9 @@ namespace UnityEngine
             get { return EngineLoop.FixedDeltaTime; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
-        }
-
-        public static float fixedDeltaTime
-        {
-            get { return EngineLoop.FixedDeltaTime; }
-            set { EngineLoop.FixedDeltaTime = value; }
-        }
-
         public static float time
         {
             get { return (float)timeD; }
-        }
-
-        public static float unscaledTime
-        {
-            get { return (float)unscaledTimeD; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(timeD - EngineLoop.LevelLoadTime); }
         }
 
         public static float timeScale
@@ -56,11 +34,6 @@ namespace UnityEngine
         }
 
         public static int frameCount { get; internal set; }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)clock.Elapsed.TotalSeconds; }
-        }
 
         internal static void Advance()
         {

@@ -104,11 +104,6 @@ namespace UnityEngine
             return (a - b).magnitude;
         }
 
-        public static Vector4 Scale(Vector4 a, Vector4 b)
-        {
-            return new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        }
-
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
         {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -117,17 +112,6 @@ namespace UnityEngine
         public static Vector4 LerpUnclamped(Vector4 a, Vector4 b, float t)
         {
             return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-        }
-
-        public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
-        {
-            Vector4 d = target - current;
-            float dist = d.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f)
-            {
-                return target;
-            }
-            return current + d / dist * maxDistanceDelta;
         }
 
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }

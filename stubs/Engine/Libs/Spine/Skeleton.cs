@@ -36,7 +36,6 @@ namespace Spine
     public class AtlasPage
     {
         public string name;
-        public object rendererObject;
         public int width, height;
     }
 }

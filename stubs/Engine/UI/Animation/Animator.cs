@@ -1,4 +1,4 @@
-// Stand-in for the game engine's Animator, AnimatorStateInfo and RuntimeAnimatorController: keeps the
+// Stand-in for the game engine's Animator and AnimatorStateInfo: keeps the
 // parameters and state the code sets. There are no clips or transitions: the stand-in's controller has
 // one state per trigger, so SetTrigger("walk") enters state "walk" at once (and Play enters the named
 // state). Every trigger fired is recorded in TriggerLog for tests.
@@ -6,20 +6,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
     public struct AnimatorStateInfo
     {
         internal int m_ShortNameHash;
         internal float m_NormalizedTime;
         internal float m_Speed;
-
-        public int shortNameHash
-        {
-            get { return m_ShortNameHash; }
-        }
 
         public int fullPathHash
         {
@@ -55,19 +46,11 @@ namespace UnityEngine
         [System.NonSerialized] State m_State;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
 
         // Stand-in specific: every trigger set, in order (for tests).
         public List<string> TriggerLog
         {
             get { return S.Triggers; }
-        }
-
-        // Stand-in specific: the name of the state the animator is in ("" before any).
-        public string CurrentStateName
-        {
-            get { return NameOf(S.StateHash); }
         }
 
         // The engine's hash of a name (CRC-32 of its UTF-8 bytes).
@@ -114,19 +97,6 @@ namespace UnityEngine
             Enter(id, 0f);
         }
 
-        // Triggers are used up as soon as they are set, so there is nothing pending to clear.
-        public void ResetTrigger(string name)
-        {
-        }
-
-        public void ResetTrigger(int id)
-        {
-        }
-
-        public void SetBool(string name, bool value) { S.Bools[StringToHash(name)] = value; }
-
-        public void SetBool(int id, bool value) { S.Bools[id] = value; }
-
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
         public bool GetBool(int id) { return S.Bools.TryGetValue(id, out bool v) && v; }
@@ -138,10 +108,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 
         public float GetFloat(int id) { return S.Floats.TryGetValue(id, out float v) ? v : 0f; }
-
-        public void SetInteger(string name, int value) { S.Ints[StringToHash(name)] = value; }
-
-        public void SetInteger(int id, int value) { S.Ints[id] = value; }
 
         public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 

@@ -7,12 +7,4 @@ namespace UnityEngine.Playables
         Paused,
         Playing
     }
-
-    public struct Playable
-    {
-        public static Playable Null
-        {
-            get { return default(Playable); }
-        }
-    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's AudioSource, AudioClip and AudioListener: no sound. A source "plays"
+// Stand-in for the game engine's AudioSource and AudioClip: no sound. A source "plays"
 // for its clip's length on the game clock (Time.time; forever when looping), which isPlaying reports.
 namespace UnityEngine
 {
@@ -37,7 +37,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
 
@@ -89,15 +88,6 @@ namespace UnityEngine
             }
         }
 
-        public void UnPause()
-        {
-            if (m_Paused)
-            {
-                m_StartTime += Time.time - m_PausedAt;
-                m_Paused = false;
-            }
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
             PlayOneShot(clip, 1f);
@@ -120,11 +110,5 @@ namespace UnityEngine
         {
             return clip != null && pitch != 0f ? clip.length / Mathf.Abs(pitch) : 0f;
         }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -55,28 +55,9 @@ namespace UnityEngine.UI
 
         [SerializeField] Text m_CaptionText;
         [SerializeField] Image m_CaptionImage;
-        [SerializeField] Text m_ItemText;
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options;
         [SerializeField] DropdownEvent m_OnValueChanged;
-
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set { m_CaptionText = value; RefreshShownValue(); }
-        }
-
-        public Image captionImage
-        {
-            get { return m_CaptionImage; }
-            set { m_CaptionImage = value; RefreshShownValue(); }
-        }
-
-        public Text itemText
-        {
-            get { return m_ItemText; }
-            set { m_ItemText = value; }
-        }
 
         // Each dropdown has its own list (an Instantiate clone gets a copy, as the engine serializes it).
         public List<OptionData> options
@@ -95,11 +76,6 @@ namespace UnityEngine.UI
         {
             get { return m_Value; }
             set { Set(value, true); }
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            Set(input, false);
         }
 
         void Set(int input, bool sendCallback)

@@ -1,5 +1,5 @@
-// Stand-in for the game engine's UnityEngine.UI.Image and RawImage: plain holders of the sprite (or
-// texture), fill and color.
+// Stand-in for the game engine's UnityEngine.UI.Image: plain holders of the sprite, fill and
+// color.
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
@@ -15,7 +15,6 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type = Type.Simple;
         [SerializeField] float m_FillAmount = 1f;
-        [SerializeField] bool m_PreserveAspect;
         Sprite m_OverrideSprite;
 
         public Sprite sprite
@@ -43,12 +42,6 @@ namespace UnityEngine.UI
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
 
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; }
-        }
-
         // The sprite's size in pixels, which the layout system takes as the image's preferred size.
         public float preferredWidth
         {
@@ -58,24 +51,6 @@ namespace UnityEngine.UI
         public float preferredHeight
         {
             get { return overrideSprite != null ? overrideSprite.rect.height : 0f; }
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture
-        {
-            get { return m_Texture; }
-            set { m_Texture = value; }
-        }
-
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set { m_UVRect = value; }
         }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] protected Text m_TextComponent;
-        [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] ContentType m_ContentType = ContentType.Standard;
         [SerializeField] int m_CharacterLimit;
@@ -45,11 +44,6 @@ namespace UnityEngine.UI
         {
             get { return m_Text; }
             set { SetText(value, true); }
-        }
-
-        public void SetTextWithoutNotify(string value)
-        {
-            SetText(value, false);
         }
 
         void SetText(string value, bool sendCallback)
@@ -76,32 +70,10 @@ namespace UnityEngine.UI
             }
         }
 
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set { m_TextComponent = value; }
-        }
-
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set { m_Placeholder = value; }
-        }
-
         public ContentType contentType
         {
             get { return m_ContentType; }
             set { m_ContentType = value; }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                SetText(m_Text, true);
-            }
         }
 
         public OnChangeEvent onValueChanged
@@ -114,11 +86,6 @@ namespace UnityEngine.UI
         {
             get { return Owned.Get(this, ref m_OnEndEdit, old => new SubmitEvent()); }
             set { m_OnEndEdit = value; }
-        }
-
-        public bool isFocused
-        {
-            get { return m_Focused; }
         }
 
         public void ActivateInputField()

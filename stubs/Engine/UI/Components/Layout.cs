@@ -28,11 +28,6 @@ namespace UnityEngine
             this.bottom = bottom;
         }
 
-        public int horizontal
-        {
-            get { return left + right; }
-        }
-
         public int vertical
         {
             get { return top + bottom; }
@@ -45,62 +40,23 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         public RectOffset padding
         {
             get { return m_Padding; }
             set { m_Padding = value; }
         }
-
-        public TextAnchor childAlignment
-        {
-            get { return m_ChildAlignment; }
-            set { m_ChildAlignment = value; }
-        }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] protected float m_Spacing;
-        [SerializeField] protected bool m_ChildForceExpandWidth = true;
-        [SerializeField] protected bool m_ChildForceExpandHeight = true;
-        [SerializeField] protected bool m_ChildControlWidth = true;
-        [SerializeField] protected bool m_ChildControlHeight = true;
 
         public float spacing
         {
             get { return m_Spacing; }
             set { m_Spacing = value; }
         }
-
-        public bool childForceExpandWidth
-        {
-            get { return m_ChildForceExpandWidth; }
-            set { m_ChildForceExpandWidth = value; }
-        }
-
-        public bool childForceExpandHeight
-        {
-            get { return m_ChildForceExpandHeight; }
-            set { m_ChildForceExpandHeight = value; }
-        }
-
-        public bool childControlWidth
-        {
-            get { return m_ChildControlWidth; }
-            set { m_ChildControlWidth = value; }
-        }
-
-        public bool childControlHeight
-        {
-            get { return m_ChildControlHeight; }
-            set { m_ChildControlHeight = value; }
-        }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -131,34 +87,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-
-        public enum Axis { Horizontal, Vertical }
-
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
-
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
-
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
-    }
-
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
@@ -166,8 +94,6 @@ namespace UnityEngine.UI
         public float minHeight = -1f;
         public float preferredWidth = -1f;
         public float preferredHeight = -1f;
-        public float flexibleWidth = -1f;
-        public float flexibleHeight = -1f;
     }
 
     public class ContentSizeFitter : UIBehaviour
@@ -245,10 +171,6 @@ namespace UnityEngine.UI
                 }
             }
         }
-
-        public static void MarkLayoutForRebuild(RectTransform rect)
-        {
-        }
     }
 
     public static class LayoutUtility
@@ -261,16 +183,6 @@ namespace UnityEngine.UI
         public static float GetPreferredSize(RectTransform rect, int axis)
         {
             return Math.Max(Measure(rect, axis, true), Measure(rect, axis, false));
-        }
-
-        public static float GetPreferredWidth(RectTransform rect)
-        {
-            return GetPreferredSize(rect, 0);
-        }
-
-        public static float GetPreferredHeight(RectTransform rect)
-        {
-            return GetPreferredSize(rect, 1);
         }
 
         // The largest value the rect's enabled layout elements (Text, Image, LayoutElement) give.

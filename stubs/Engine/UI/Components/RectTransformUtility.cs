@@ -49,14 +49,5 @@ namespace UnityEngine
             Vector3 screen = cam.WorldToScreenPoint(worldPoint);
             return new Vector2(screen.x, screen.y);
         }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local))
-            {
-                return false;
-            }
-            return rect.rect.Contains(local);
-        }
     }
 }

@@ -23,11 +23,8 @@ namespace UnityEngine.UI
 
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
-        [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] MovementType m_MovementType = MovementType.Elastic;
-        [SerializeField] bool m_Inertia = true;
-        [SerializeField] float m_ScrollSensitivity = 1f;
         [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
         [SerializeField] ScrollRectEvent m_OnValueChanged;
 
@@ -43,54 +40,16 @@ namespace UnityEngine.UI
             set { m_Viewport = value; }
         }
 
-        public bool horizontal
-        {
-            get { return m_Horizontal; }
-            set { m_Horizontal = value; }
-        }
-
         public bool vertical
         {
             get { return m_Vertical; }
             set { m_Vertical = value; }
         }
 
-        public MovementType movementType
-        {
-            get { return m_MovementType; }
-            set { m_MovementType = value; }
-        }
-
-        public bool inertia
-        {
-            get { return m_Inertia; }
-            set { m_Inertia = value; }
-        }
-
-        public float scrollSensitivity
-        {
-            get { return m_ScrollSensitivity; }
-            set { m_ScrollSensitivity = value; }
-        }
-
-        public Vector2 velocity { get; set; }
-
         public ScrollRectEvent onValueChanged
         {
             get { return Owned.Get(this, ref m_OnValueChanged, old => new ScrollRectEvent()); }
             set { m_OnValueChanged = value; }
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set { SetNormalized(value); }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { SetNormalized(new Vector2(value, m_NormalizedPosition.y)); }
         }
 
         public float verticalNormalizedPosition
@@ -111,11 +70,6 @@ namespace UnityEngine.UI
             }
             m_NormalizedPosition = position;
             onValueChanged.Invoke(position);
-        }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
         }
     }
 }

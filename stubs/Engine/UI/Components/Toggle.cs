@@ -172,33 +172,5 @@ namespace UnityEngine.UI
         {
             return Toggles.Any(t => t != toggle && t != null && t.isOn);
         }
-
-        public bool AnyTogglesOn()
-        {
-            return Toggles.Any(t => t != null && t.isOn);
-        }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return Toggles.Where(t => t != null && t.isOn).ToList();
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool oldAllow = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle toggle in Toggles.ToArray())
-            {
-                if (sendCallback)
-                {
-                    toggle.isOn = false;
-                }
-                else
-                {
-                    toggle.SetIsOnWithoutNotify(false);
-                }
-            }
-            m_AllowSwitchOff = oldAllow;
-        }
     }
 }

@@ -51,11 +51,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
-
         public bool IsPointerOverGameObject()
         {
             return IsPointerOverGameObject(-1);

@@ -38,22 +38,6 @@ namespace UnityEngine.Events
         {
             return m_Listeners.ToArray();
         }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
-
-        // Stand-in specific: how many runtime listeners are attached (for tests).
-        public int ListenerCount
-        {
-            get { return m_Listeners.Count; }
-        }
     }
 
     [Serializable]

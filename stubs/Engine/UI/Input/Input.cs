@@ -21,11 +21,6 @@ namespace UnityEngine
         static Vector3 s_MousePosition;
         static Vector2 s_MouseScrollDelta;
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchSupported { get { return false; } }
-        public static bool mousePresent { get { return true; } }
-
         public static int touchCount
         {
             get { return s_Touches.Count; }
@@ -50,21 +45,6 @@ namespace UnityEngine
             get { return s_MousePosition; }
         }
 
-        public static Vector2 mouseScrollDelta
-        {
-            get { return s_MouseScrollDelta; }
-        }
-
-        public static bool anyKey
-        {
-            get { return s_KeysHeld.Count > 0 || System.Array.IndexOf(s_MouseHeld, true) >= 0; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return s_KeysDown.Count > 0 || System.Array.IndexOf(s_MouseDown, true) >= 0; }
-        }
-
         public static bool GetMouseButton(int button)
         {
             return InRange(button) && s_MouseHeld[button];
@@ -80,30 +60,15 @@ namespace UnityEngine
             return InRange(button) && s_MouseUp[button];
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return s_KeysHeld.Contains(key);
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return s_KeysDown.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_KeysUp.Contains(key);
         }
 
         // "Mouse X", "Mouse Y", "Mouse ScrollWheel", "Horizontal", ...: 0 unless a test set it this frame.
         public static float GetAxis(string axisName)
         {
             return s_Axes.TryGetValue(axisName, out float value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
         }
 
         // ---- Stand-in specific: for tests ----
@@ -148,20 +113,6 @@ namespace UnityEngine
             SetMouseButton(button, held);
         }
 
-        // Presses (held = true) or releases a key; the change shows in GetKeyDown/GetKeyUp for the coming frame.
-        public static void SetKey(KeyCode key, bool held)
-        {
-            Hook();
-            if (held && s_KeysHeld.Add(key))
-            {
-                s_KeysDown.Add(key);
-            }
-            if (!held && s_KeysHeld.Remove(key))
-            {
-                s_KeysUp.Add(key);
-            }
-        }
-
         // A key tapped in the coming frame: GetKeyDown and GetKey are true for that frame only.
         public static void SetKeyDown(KeyCode key)
         {
@@ -169,17 +120,6 @@ namespace UnityEngine
             s_KeysDown.Add(key);
             s_TappedKeys.Add(key);
             s_KeysHeld.Add(key);
-        }
-
-        // An axis value for the coming frame ("Mouse ScrollWheel" also sets mouseScrollDelta.y).
-        public static void SetAxis(string axisName, float value)
-        {
-            Hook();
-            s_Axes[axisName] = value;
-            if (axisName == "Mouse ScrollWheel")
-            {
-                s_MouseScrollDelta = new Vector2(0f, value);
-            }
         }
 
         // Everything back at rest (between tests).

@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static bool queriesHitTriggers { get; set; } = true;
 
@@ -59,25 +58,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity)
-        {
-            var hits = new List<RaycastHit>();
-            foreach (Collider collider in LiveColliders())
-            {
-                if (IntersectBox(ray, collider.bounds, out float distance, out Vector3 normal) && distance <= maxDistance)
-                {
-                    hits.Add(new RaycastHit
-                    {
-                        point = ray.origin + ray.direction * distance,
-                        normal = normal,
-                        distance = distance,
-                        collider = collider
-                    });
-                }
-            }
-            return hits.ToArray();
         }
 
         // Slab test against a world-aligned box; a ray starting inside hits at distance 0.

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's AndroidJavaObject / AndroidJavaClass (the Android payment plug-in
+// Stand-in for the game engine's AndroidJavaObject (the Android payment plug-in
 // bridge). This host is not Android: no Java object exists, so every call answers nothing (the payment
 // plug-in never reports a payment, i.e. unpaid).
 using System;
@@ -44,13 +44,6 @@ namespace UnityEngine
         }
 
         public void Dispose()
-        {
-        }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className)
         {
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's ParticleSystem, Light, Skybox and RenderSettings: plain holders of
+// Stand-in for the game engine's ParticleSystem and Skybox: plain holders of
 // their state (a particle system only knows whether it is playing). Nothing is drawn.
 namespace UnityEngine
 {
@@ -10,16 +10,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return m_Playing && !m_Paused; }
-        }
-
-        public bool isPaused
-        {
-            get { return m_Paused; }
-        }
-
-        public bool isStopped
-        {
-            get { return !m_Playing; }
         }
 
         public void Play(bool withChildren = true)
@@ -70,22 +60,8 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-    }
-
     public class Skybox : Behaviour
     {
         public Material material { get; set; }
-    }
-
-    public static class RenderSettings
-    {
-        public static Material skybox { get; set; }
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static bool fog { get; set; }
     }
 }

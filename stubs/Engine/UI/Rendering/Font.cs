@@ -1,4 +1,4 @@
-// Stand-in for the game engine's Font, CharacterInfo, FontStyle, TextAnchor and wrap modes. The font has
+// Stand-in for the game engine's Font, CharacterInfo, FontStyle, TextAnchor and HorizontalWrapMode. The font has
 // plain metrics: a wide (CJK, full-width) character advances one font size, any other half of it.
 using System;
 
@@ -28,12 +28,6 @@ namespace UnityEngine
     public enum HorizontalWrapMode
     {
         Wrap,
-        Overflow
-    }
-
-    public enum VerticalWrapMode
-    {
-        Truncate,
         Overflow
     }
 

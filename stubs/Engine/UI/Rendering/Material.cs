@@ -27,11 +27,6 @@ namespace UnityEngine
             }
             return shader;
         }
-
-        public static int PropertyToID(string name)
-        {
-            return Animator.StringToHash(name);
-        }
     }
 
     public class Material : Object
@@ -84,21 +79,6 @@ namespace UnityEngine
             set { m_RenderQueue = value; }
         }
 
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(m_Keywords).ToArray(); }
-            set
-            {
-                m_Keywords.Clear();
-                m_Keywords.UnionWith(value);
-            }
-        }
-
-        public bool HasProperty(string name)
-        {
-            return m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Vectors.ContainsKey(name) || m_Textures.ContainsKey(name);
-        }
-
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
 
         public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
@@ -114,8 +94,6 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
 
-        public Vector4 GetVector(string name) { return m_Vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
-
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 
         public Texture GetTexture(string name) { return m_Textures.TryGetValue(name, out Texture v) ? v : null; }
@@ -123,14 +101,5 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
 
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-
-        public void SetOverrideTag(string tag, string value) { m_Tags[tag] = value; }
-
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue = "")
-        {
-            return m_Tags.TryGetValue(tag, out string v) ? v : defaultValue;
-        }
     }
 }

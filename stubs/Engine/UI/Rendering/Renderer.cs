@@ -20,13 +20,6 @@ namespace UnityEngine
         }
 
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool receiveShadows { get; set; } = true;
-
-        public bool isVisible
-        {
-            get { return m_Enabled && gameObject.activeInHierarchy; }
-        }
 
         public Material sharedMaterial
         {
@@ -39,12 +32,6 @@ namespace UnityEngine
                 }
                 m_Materials[0] = value;
             }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
         // A renderer without any material gets a default one (the engine would show its error shader).
@@ -64,22 +51,6 @@ namespace UnityEngine
             {
                 sharedMaterial = value;
             }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++)
-                {
-                    if (m_Materials[i] != null)
-                    {
-                        m_Materials[i] = Own(m_Materials[i]);
-                    }
-                }
-                return (Material[])m_Materials.Clone();
-            }
-            set { sharedMaterials = value; }
         }
 
         // A unit box at the object, scaled by it (meshes are not modelled).

@@ -4,27 +4,10 @@ using System;
 
 namespace UnityEngine
 {
-    public enum FilterMode
-    {
-        Point,
-        Bilinear,
-        Trilinear
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat,
-        Clamp,
-        Mirror,
-        MirrorOnce
-    }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
     }
 
     public class Texture2D : Texture
@@ -98,11 +81,6 @@ namespace UnityEngine
         public Rect rect { get; internal set; }
         public Vector2 pivot { get; internal set; }
         public float pixelsPerUnit { get; internal set; } = 100f;
-
-        public Rect textureRect
-        {
-            get { return rect; }
-        }
 
         public Bounds bounds
         {
