@@ -1,0 +1,196 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class ResultTests : GameTest
+{
+    /// <summary>The "result" scene: the ResultController with its labels, task rows, stars and buttons.</summary>
+    sealed class ResultScene
+    {
+        public ResultController Result;
+        public Text Level, Coin, Dialog;
+        public Text[] Tasks, Tips;
+        public Image[] Ticks;
+        public GameObject[] Stars;
+        public Sprite Tick;
+        public GameObject Character, QrCode;
+        public Button Next, Restart, Home, Share;
+    }
+
+    static T Node<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>Runs frames until the scene opened through GameSceneManager is active.</summary>
+    static void WaitForScene(string name)
+    {
+        RunUntil(() => SceneManager.GetActiveScene().name == name && GameObject.Find("Fader") == null);
+    }
+
+    /// <summary>Builds the result scene once GameSceneManager has opened it, and runs its Init to the buttons.</summary>
+    static ResultScene BuildResult()
+    {
+        WaitForScene("result");
+        NewCanvas();
+        ResultScene s = new ResultScene();
+        GameObject assets = new GameObject("Assets");
+        assets.SetActive(false);
+        GameObject root = new GameObject("ResultController");
+        root.SetActive(false);
+        ResultController r = s.Result = root.AddComponent<ResultController>();
+        List<GameObject> models = new List<GameObject>();
+        foreach (string kind in System.Enum.GetNames(typeof(GameManager.Character)))
+        {
+            GameObject model = new GameObject(kind);
+            model.transform.SetParent(assets.transform, false);
+            model.AddComponent<Animator>();
+            model.AddComponent<BoxCharacterAnimator>();
+            BoxCharacterSkin skin = model.AddComponent<BoxCharacterSkin>();
+            skin.render = Node<SkinnedMeshRenderer>("Body", model.transform);
+            skin.textures = new Texture[] { new Texture2D(4, 4) { name = "1001" } };
+            skin.currentTextureName = "";
+            models.Add(model);
+        }
+        r.characterPrefabs = models.ToArray();
+        r.successEffect = new GameObject("SuccessEffect");
+        r.successEffect.transform.SetParent(assets.transform, false);
+        r.characterCreatePoint = new GameObject("CharacterPoint");
+        r.characterCreatePoint.transform.SetParent(root.transform, false);
+        r.levelLabel = s.Level = Node<Text>("Level", root.transform);
+        r.coinLabel = s.Coin = Node<Text>("Coin", root.transform);
+        r.dialogText = s.Dialog = Node<Text>("Dialog", root.transform);
+        r.qrCode = s.QrCode = new GameObject("QrCode");
+        s.QrCode.transform.SetParent(root.transform, false);
+        s.QrCode.SetActive(false);
+        r.m_tickSprite = s.Tick = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        s.Tasks = r.m_taskTextArr = new Text[3];
+        s.Ticks = r.m_tickImageArr = new Image[3];
+        s.Stars = r.stars = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            s.Tasks[i] = Node<Text>("Task" + i, root.transform);
+            s.Tasks[i].gameObject.SetActive(false);
+            s.Ticks[i] = Node<Image>("Tick" + i, root.transform);
+            s.Ticks[i].fillAmount = 0;
+            s.Stars[i] = new GameObject("Star" + i);
+            s.Stars[i].transform.SetParent(root.transform, false);
+            s.Stars[i].SetActive(false);
+        }
+        s.Tips = r.m_tipsArr = new[] { Node<Text>("TasksTip", root.transform), Node<Text>("DoneTip", root.transform) };
+        s.Tips[1].gameObject.SetActive(false);
+        s.Next = Node<Button>("Next", root.transform);
+        s.Restart = Node<Button>("Restart", root.transform);
+        s.Home = Node<Button>("Home", root.transform);
+        s.Share = Node<Button>("Share", root.transform);
+        s.Next.onClick.AddListener(r.Next);
+        s.Restart.onClick.AddListener(r.Restart);
+        s.Home.onClick.AddListener(r.GoHome);
+        s.Share.onClick.AddListener(r.Share);
+        r.m_buttons = new[] { s.Next.gameObject, s.Restart.gameObject, s.Home.gameObject, s.Share.gameObject };
+        foreach (GameObject b in r.m_buttons)
+        {
+            b.SetActive(false);
+        }
+        root.SetActive(true);
+        RunUntil(() => s.Share.gameObject.activeSelf);
+        EngineLoop.Frames(30);
+        s.Character = s.Result.characterCreatePoint.transform.GetChild(0).gameObject;
+        return s;
+    }
+
+    static string Text(int id)
+    {
+        return LanguageManager.Instance.Get(id).Replace("\\n", "\n");
+    }
+
+    static bool Toasted(string text)
+    {
+        return Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
+    }
+
+    /// <summary>Signs in and loads the English texts, as the welcome scene does before the lobby.</summary>
+    static void SignIn()
+    {
+        SignInAsGuest();
+        GameManager.Instance.SelectLanguage = GameManager.Language.English;
+        bool done = false;
+        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => done = true));
+        RunUntil(() => done);
+    }
+
+    static IEnumerator Then(IEnumerator first, System.Action next)
+    {
+        yield return first;
+        next();
+    }
+
+    static List<string> Triggers(GameObject character)
+    {
+        return character.GetComponent<Animator>().TriggerLog;
+    }
+
+    [Fact]
+    public void ResultShowsAssessmentForEachCaseAndItsButtonsLeave()
+    {
+        SignIn();
+        LevelTasksModel[] tasks = TaskManager.Instance.GetLevelTasks("1-3");
+
+        // Two of three tasks done: ticks and stars for those two, one task left, a sad character.
+        tasks[0].complete = true;
+        tasks[2].complete = true;
+        telteNia.GameSceneManager.LoadScene("result", new ResultRequireModel("1-3", tasks.ToList(), 20));
+        ResultScene s = BuildResult();
+        Assert.Equal("Level 1-3", s.Level.text);
+        Assert.Equal(new[] { tasks[0].descEN, tasks[1].descEN, tasks[2].descEN }, s.Tasks.Select(t => t.text));
+        Assert.Equal(new[] { true, false, true }, s.Stars.Select(t => t.activeSelf));
+        Assert.Equal(new[] { s.Tick, null, s.Tick }, s.Ticks.Select(t => t.overrideSprite));
+        Assert.Equal(Text(35).Replace("%%", "1"), s.Dialog.text);
+        Assert.Equal("+20", s.Coin.text);
+        Assert.Contains("failure", Triggers(s.Character));
+
+        // Share saves a screenshot, toasts and hides the QR code again.
+        s.Share.onClick.Invoke();
+        Assert.True(s.QrCode.activeSelf);
+        RunUntil(() => !s.QrCode.activeSelf);
+        Assert.True(System.IO.File.Exists(ScreenshotManager.LastSavedPath));
+        Assert.True(Toasted(Text(57)));
+
+        // Restart plays the same level again.
+        s.Restart.onClick.Invoke();
+        WaitForScene("telteNia");
+
+        // Every task was done before: nothing to tick, the "all done" line instead.
+        foreach (LevelTasksModel t in tasks)
+        {
+            t.complete = true;
+        }
+        telteNia.GameSceneManager.LoadScene("result", new ResultRequireModel("1-3", new List<LevelTasksModel>(), 0));
+        s = BuildResult();
+        Assert.False(s.Tips[0].gameObject.activeSelf);
+        Assert.Equal(Text(32), s.Tips[1].text);
+        Assert.Equal(Text(34), s.Dialog.text);
+        Assert.Equal("+0", s.Coin.text);
+        Assert.Contains("success", Triggers(s.Character));
+        Assert.All(s.Tasks, t => Assert.False(t.gameObject.activeSelf));
+
+        // Home leaves for "home".
+        s.Home.onClick.Invoke();
+        WaitForScene("home");
+
+        // After the last level Next goes home with toast 63.
+        telteNia.GameSceneManager.LoadScene("result", new ResultRequireModel("2-3", new List<LevelTasksModel>(), 0));
+        s = BuildResult();
+        s.Next.onClick.Invoke();
+        Assert.True(Toasted(Text(63)));
+        WaitForScene("home");
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
