@@ -367,10 +367,10 @@ public class GameController : MonoBehaviour
 
     public void PickEnd()
     {
-        // Reaching the last end cell wins at once, but only in Normal state.
+        // Reaching the last end cell wins at once, in Normal state and in the editor's Test state.
         if (CheckAllEndPicked())
         {
-            if (config.gameState == GameConfig.GameState.Normal)
+            if (config.gameState == GameConfig.GameState.Normal || config.gameState == GameConfig.GameState.Test)
                 GameSuccess();
         }
     }

@@ -193,4 +193,151 @@ public class ResultTests : GameTest
         WaitForScene("home");
         Assert.Empty(EngineLoop.Errors);
     }
+
+    /// <summary>Opens a level, taps the program into the main panel and presses Start.</summary>
+    static PlayScene Play(string level, params string[] blocks)
+    {
+        PlayScene scene = PlayScene.Open(level);
+        GameManager.Instance.SelectLanguage = GameManager.Language.English;
+        EngineLoop.Frame();
+        scene.Tap(blocks);
+        Assert.Equal(string.Join(",", blocks), PlayScene.Names(scene.Main));
+        EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
+        return scene;
+    }
+
+    static DefalutAlertView Confirm(string content)
+    {
+        DefalutAlertView view = null;
+        RunUntil(() => (view = Object.FindObjectsOfType<DefalutAlertView>().FirstOrDefault(v => v.content == content)) != null
+            && view.GetComponentInParent<PopAnimation>() != null, 3000);
+        return view;
+    }
+
+    [Fact]
+    public void WinUploadsTheLevelAndTheResultSceneShowsItThenNextOpensTheNextLevel()
+    {
+        Play("1-2", "move", "jump", "move");
+        int coins = CoinManager.Instance.CoinValue;
+        WaitForScene("result");
+
+        // The server paid 10 coins for each of the three tasks; the level is done, the next one
+        // and (with 3 stars) the next chapter are open, and the 3-star skin is unlocked.
+        Assert.Equal(coins + 30, CoinManager.Instance.CoinValue);
+        SectionManager sections = SectionManager.Instance;
+        Assert.Equal(3, sections.MapIndex["1-2"].state);
+        Assert.Equal(2, sections.MapIndex["1-3"].state);
+        Assert.Equal(2, sections.MapIndex["2-1"].state);
+        Assert.Equal(3, sections.ownStars);
+        RunUntil(() => ShopManager.Instance.SkinIndex[1101].status == 4);
+        Assert.Equal("false", PlayerPrefs.GetString("isPlayedGuild"));
+
+        ResultScene s = BuildResult();
+        LevelTasksModel[] tasks = TaskManager.Instance.GetLevelTasks("1-2");
+        Assert.Equal(tasks.Select(t => t.descEN), s.Tasks.Select(t => t.text));
+        Assert.All(s.Stars, star => Assert.True(star.activeSelf));
+        Assert.All(s.Ticks, tick => Assert.Equal(s.Tick, tick.overrideSprite));
+        Assert.Equal(Text(34), s.Dialog.text);
+        Assert.Equal("+30", s.Coin.text);
+        Assert.Contains("success", Triggers(s.Character));
+
+        s.Next.onClick.Invoke();
+        WaitForScene("telteNia");
+        Assert.Equal("1-3", ((telteNiaRequireModel)telteNia.GameSceneManager.GetCurrentSceneObject()).level);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void FailedUploadOffersRetryThenHome()
+    {
+        // One block too many: the level is won, but the "at most 3 blocks" task is missed.
+        string url = EngineSettings.ServerUrl;
+        PlayScene scene = Play("1-2", "move", "jump", "move", "move");
+        RunUntil(() => scene.StartBtn.CheckState(RunStateType.success));
+        Assert.Equal(new[] { true, true, false }, scene.TaskPanel.taskDeleteLines.Select(l => l.gameObject.activeSelf));
+        int coins = CoinManager.Instance.CoinValue;
+
+        // No server answers: the upload fails and offers a retry, which uploads again.
+        EngineSettings.ServerUrl = url.Replace(":" + Server.Port, ":" + global::Server.GameServer.FreePort());
+        DefalutAlertView first = Confirm(Text(164));
+        first.Confirm();
+        RunUntil(() => first == null);
+        Confirm(Text(164)).Cancel();
+        WaitForScene("home");
+        Assert.Equal(coins, CoinManager.Instance.CoinValue);
+        Assert.Equal(1, SectionManager.Instance.MapIndex["1-3"].state);
+    }
+
+    [Fact]
+    public void TestStateWinSavesTheProgramIntoTheLevelFile()
+    {
+        string name = "test-" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+        string file = System.IO.Path.Combine(Application.streamingAssetsPath, "Levels", name + ".json");
+        GameModel model = GameModel.LoadFromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "Levels", "1-1.json")));
+        model.name = name;
+        model.blockyData = null;
+        try
+        {
+            PlayScene scene = PlayScene.Open(new telteNiaRequireModel { levelConfig = model, editorMode = EditorRequireModel.EditorForWho.Official });
+            Assert.Equal(GameConfig.GameState.Test, scene.Config.gameState);
+            EngineLoop.Frame();
+            scene.Tap("move", "move", "move");
+            EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
+            Confirm("通关且保存提示成功, 点击确认返回编辑器界面, 取消返回主界面").Confirm();
+            WaitForScene("mapEditor");
+            GameModel saved = GameModel.LoadFromJson(System.IO.File.ReadAllText(file));
+            List<BlockData> program = JsonMapper.ToObject<List<BlockData>>(saved.blockyData);
+            Assert.Equal("main", program[0].parrentName);
+            Assert.Equal(new[] { "move", "move", "move" }, program[0].BlocklyList.Select(b => b.blockName));
+            Assert.Equal(1, SectionManager.Instance.MapIndex["1-2"].state);
+        }
+        finally
+        {
+            System.IO.File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void TaskConditionsAgainstTheRecordedCounts()
+    {
+        // 1-1: at most 3 blocks in all (type 2), exactly 3 moves (type 1), no inactive goal touched (type 3).
+        PlayScene scene = PlayScene.Open("1-1");
+        GameRecordController record = scene.Workspace.GameRecordController;
+        System.Func<List<int>> check = () =>
+        {
+            scene.Workspace.BlockDataController.RecordBlockData(record.GetBehaviorData(), record.GetActionsData(), record.GetBlocklysData());
+            return scene.TaskPanel.CheckMissionComplete();
+        };
+        record.Clear();
+        record.RecordBlockly(GameRecordController.BlocklyType.move);
+        record.RecordBlockly(GameRecordController.BlocklyType.loop);
+        record.RecordBlockly(GameRecordController.BlocklyType.If);
+        for (int i = 0; i < 3; i++)
+        {
+            record.ReocrdAction(GameRecordController.ActionType.move);
+        }
+        record.ReocrdAction(GameRecordController.ActionType.jump);
+        record.RecordBehavior(GameRecordController.BehaviorType.red);
+        Assert.Equal(new[] { 1, 2, 3 }, check());
+
+        // A fourth block, a fourth move and an inactive goal break each task.
+        record.RecordBlockly(GameRecordController.BlocklyType.jump);
+        record.ReocrdAction(GameRecordController.ActionType.move);
+        record.RecordBehavior(GameRecordController.BehaviorType.unactiveEnd);
+        Assert.Empty(check());
+        Assert.Equal(3, scene.TaskPanel.GetShowTitiles().Count);
+
+        // A task already done is neither checked nor shown again.
+        scene.TaskPanel.UpdateMissionData(new List<int> { 1 });
+        Assert.Empty(check());
+        Assert.Equal(new[] { 2, 3 }, scene.TaskPanel.GetShowTitiles().Select(t => t.task));
+
+        // 1-2: "at least 1 jump block" (>=).
+        scene = PlayScene.Open("1-2");
+        record = scene.Workspace.GameRecordController;
+        record.Clear();
+        Assert.Equal(new[] { 2, 3 }, check());
+        record.RecordBlockly(GameRecordController.BlocklyType.jump);
+        Assert.Equal(new[] { 1, 2, 3 }, check());
+    }
 }
