@@ -38,7 +38,7 @@ public class BuyTipsController : MonoBehaviour
                 (error,message) =>
                 {
                     Debug.Log(error);
-                    AlertViewManager.ShowToast(message, "Canvas").SetCanvas("BlocklyRootCanvas");
+                    AlertViewManager.ShowToast(message, "Canvas")?.SetCanvas("BlocklyRootCanvas");
                     m_alertView.close();
                 });
         }

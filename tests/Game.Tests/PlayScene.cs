@@ -180,7 +180,7 @@ public sealed class PlayScene
         tipIcon.GetComponent<TipActionIcon>().icons = new[] { Sprite("move"), Sprite("left"), Sprite("right"), Sprite("jump") };
         tipIcon.GetComponent<TipActionIcon>().bgs = tipIcon.GetComponent<TipActionIcon>().icons;
         Game.tipActionIconGameObject = tipIcon;
-        GameObject buyTips = Node("BuyTips", prefabs.transform, typeof(BuyTipsController));
+        GameObject buyTips = Node("BuyTips", prefabs.transform, typeof(RectTransform), typeof(BuyTipsController));
         buyTips.GetComponent<BuyTipsController>().Count = Node("Count", buyTips.transform, typeof(Text)).GetComponent<Text>();
         Game.BuyTipsPrefab = buyTips;
 

@@ -224,6 +224,34 @@ namespace UnityEngine
             pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeD + Math.Max(0f, delay)));
         }
 
+        /// <summary>
+        /// True when the component, its object or an object above it waits for a Destroy due by the
+        /// end of this frame: the engine's physics step only comes after the destroys.
+        /// </summary>
+        internal static bool IsDestroyDue(Component c)
+        {
+            double now = Time.timeD + 1e-6;
+            foreach (KeyValuePair<Object, double> p in pendingDestroys)
+            {
+                if (p.Value > now)
+                {
+                    continue;
+                }
+                if (ReferenceEquals(p.Key, c))
+                {
+                    return true;
+                }
+                for (Transform t = c.transform; t != null; t = t.parent)
+                {
+                    if (ReferenceEquals(p.Key, t.gameObject))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
         /// <summary>Runs step each frame (before OnFrame) until it returns true.</summary>
         internal static void AddFrameTask(Func<bool> step)
         {

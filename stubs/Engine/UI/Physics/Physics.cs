@@ -141,7 +141,7 @@ namespace UnityEngine
             var list = new List<Collider>();
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (collider.IsLive)
+                if (collider.IsLive && !EngineLoop.IsDestroyDue(collider))
                 {
                     list.Add(collider);
                 }
