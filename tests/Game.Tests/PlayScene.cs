@@ -243,6 +243,7 @@ public sealed class PlayScene
         wsObj.AddComponent<GameRecordController>();
         Workspace workspace = wsObj.AddComponent<Workspace>();
         GameObject rootCanvas = Node("BlocklyRootCanvas", wsObj.transform, typeof(Canvas));
+        rootCanvas.GetComponent<Canvas>().worldCamera = uiCamera;
         Rect(rootCanvas).sizeDelta = new Vector2(Screen.width, Screen.height);
         rootCanvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         Transform ui = rootCanvas.transform;
