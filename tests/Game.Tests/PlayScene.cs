@@ -229,7 +229,7 @@ public sealed class PlayScene
         tipIcon.GetComponent<TipActionIcon>().icons = new[] { Sprite("move"), Sprite("left"), Sprite("right"), Sprite("jump") };
         tipIcon.GetComponent<TipActionIcon>().bgs = tipIcon.GetComponent<TipActionIcon>().icons;
         Game.tipActionIconGameObject = tipIcon;
-        GameObject buyTips = Node("BuyTips", prefabs.transform, typeof(BuyTipsController));
+        GameObject buyTips = Node("BuyTips", prefabs.transform, typeof(RectTransform), typeof(BuyTipsController));
         buyTips.GetComponent<BuyTipsController>().Count = Node("Count", buyTips.transform, typeof(Text)).GetComponent<Text>();
         Game.BuyTipsPrefab = buyTips;
 
@@ -243,6 +243,7 @@ public sealed class PlayScene
         wsObj.AddComponent<GameRecordController>();
         Workspace workspace = wsObj.AddComponent<Workspace>();
         GameObject rootCanvas = Node("BlocklyRootCanvas", wsObj.transform, typeof(Canvas));
+        rootCanvas.GetComponent<Canvas>().worldCamera = uiCamera;
         Rect(rootCanvas).sizeDelta = new Vector2(Screen.width, Screen.height);
         rootCanvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         Transform ui = rootCanvas.transform;
