@@ -13,13 +13,9 @@ namespace UnityEngine
         static readonly bool[] s_MouseHeld = new bool[7];
         static readonly bool[] s_MouseDown = new bool[7];
         static readonly bool[] s_MouseUp = new bool[7];
-        static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_TappedKeys = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Vector3 s_MousePosition;
-        static Vector2 s_MouseScrollDelta;
 
         public static int touchCount
         {
@@ -113,13 +109,18 @@ namespace UnityEngine
             SetMouseButton(button, held);
         }
 
-        // A key tapped in the coming frame: GetKeyDown and GetKey are true for that frame only.
+        // A key tapped in the coming frame: GetKeyDown is true for that frame only.
         public static void SetKeyDown(KeyCode key)
         {
             Hook();
             s_KeysDown.Add(key);
-            s_TappedKeys.Add(key);
-            s_KeysHeld.Add(key);
+        }
+
+        // An axis value ("Mouse X", "Mouse ScrollWheel", ...) for the coming frame.
+        public static void SetAxis(string axisName, float value)
+        {
+            Hook();
+            s_Axes[axisName] = value;
         }
 
         // Everything back at rest (between tests).
@@ -128,7 +129,6 @@ namespace UnityEngine
             s_Touches.Clear();
             System.Array.Clear(s_MouseHeld, 0, s_MouseHeld.Length);
             ClearFrameFlags();
-            s_KeysHeld.Clear();
             s_MousePosition = Vector3.zero;
         }
 
@@ -149,14 +149,7 @@ namespace UnityEngine
             System.Array.Clear(s_MouseDown, 0, s_MouseDown.Length);
             System.Array.Clear(s_MouseUp, 0, s_MouseUp.Length);
             s_KeysDown.Clear();
-            s_KeysUp.Clear();
-            foreach (KeyCode key in s_TappedKeys)
-            {
-                s_KeysHeld.Remove(key);
-            }
-            s_TappedKeys.Clear();
             s_Axes.Clear();
-            s_MouseScrollDelta = Vector2.zero;
         }
 
         static void EndFrame()
