@@ -47,16 +47,7 @@ public class AccountTests : GameTest
         return sprite;
     }
 
-    static IEnumerator Then(IEnumerator work, Action done)
-    {
-        yield return work;
-        done();
-    }
 
-    static bool Toasted(string text)
-    {
-        return UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
-    }
 
     static string Text(int id)
     {
@@ -81,10 +72,7 @@ public class AccountTests : GameTest
     static void SignIn(int tasks = 0, string phone = null, int character = 0, int skin = 0)
     {
         AudioManager.Instance.SetupAudio();
-        GameManager.Instance.SelectLanguage = GameManager.Language.Chinese;
-        bool loaded = false;
-        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => loaded = true));
-        RunUntil(() => loaded);
+        LoadTexts(GameManager.Language.Chinese);
         NewCanvas();
         UserManager.Instance.token = JsonMapper.ToObject(Post("/api/teltenia/users", null))["token"].ToString();
         if (tasks > 0)

@@ -5,12 +5,6 @@ using Xunit;
 
 public class BackKeyTests : GameTest
 {
-    static void LoadTexts(GameManager.Language language)
-    {
-        GameManager.Instance.SelectLanguage = language;
-        LanguageManager.Instance.StartCoroutine(LanguageManager.Instance.LoadData());
-        EngineLoop.Frames(2);
-    }
 
     static AndroidBackButton NewBackButton(string scene)
     {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
 using Server;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -66,6 +68,28 @@ public abstract class GameTest : IDisposable
             GameManager.Instance.GetUserInfo();
         });
         RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "lobby");
+    }
+
+    /// <summary>What the welcome scene does first: the language and its texts.</summary>
+    protected static void LoadTexts(GameManager.Language language)
+    {
+        GameManager.Instance.SelectLanguage = language;
+        bool done = false;
+        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => done = true));
+        RunUntil(() => done);
+    }
+
+    /// <summary>Runs the coroutine, then next.</summary>
+    protected static IEnumerator Then(IEnumerator first, Action next)
+    {
+        yield return first;
+        next();
+    }
+
+    /// <summary>True while a toast with this text is shown.</summary>
+    protected static bool Toasted(string text)
+    {
+        return UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
     }
 
     /// <summary>Runs frames, giving real time to web requests and delays, until cond holds.</summary>

@@ -85,9 +85,7 @@ public class HandbookTests : GameTest
     public void ChaptersAndPagesShowTheirTextsPicturesAndModel()
     {
         SignInAsGuest();
-        GameManager.Instance.SelectLanguage = GameManager.Language.English;
-        LanguageManager.Instance.StartCoroutine(LanguageManager.Instance.LoadData());
-        EngineLoop.Frames(2);
+        LoadTexts(GameManager.Language.English);
         SceneManager.LoadScene("handbook");
         Sprite[] states = { NewSprite("off", 1, 1), NewSprite("on", 1, 1), NewSprite("dot", 1, 1), NewSprite("dotOn", 1, 1) };
         Sprite picture = NewSprite("picture", 320, 240);

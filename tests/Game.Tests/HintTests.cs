@@ -5,10 +5,6 @@ using Xunit;
 
 public class HintTests : GameTest
 {
-    static bool Toasted(string text)
-    {
-        return Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
-    }
 
     static string Text(int id)
     {

@@ -60,7 +60,7 @@ public class PayTests : StoreTest
         Confirmation(string.Format(Text(84), 50, "550")).Confirm();
         RunUntil(() => CoinManager.Instance.CoinValue == 1050);
         Assert.Equal(10, CoinManager.Instance.DiamondValue);
-        Assert.True(Toast(Text(85)));
+        Assert.True(Toasted(Text(85)));
         items[0].button.onClick.Invoke();
         Confirmation(string.Format(Text(84), 10, "100")).Confirm();
         RunUntil(() => CoinManager.Instance.CoinValue == 1150);
@@ -102,13 +102,13 @@ public class PayTests : StoreTest
             RunUntil(() => Items(pay).Length == 4);
             Items(pay)[3].button.onClick.Invoke();
             Confirmation(Text(86)).Confirm();
-            Assert.True(Toast(Text(96)));
-            RunUntil(() => Toast(Text(95)));
+            Assert.True(Toasted(Text(96)));
+            RunUntil(() => Toasted(Text(95)));
 
             StandInBilling.PayNextPurchase = true;
             Items(pay)[3].button.onClick.Invoke();
             Confirmation(Text(86)).Confirm();
-            RunUntil(() => Toast(Text(97)));
+            RunUntil(() => Toasted(Text(97)));
             RunUntil(() => Object.FindObjectsOfType<DefalutAlertView>().Any(v => v.content == Text(98)), 600);
 
             EngineSettings.Platform = RuntimePlatform.Android;
@@ -171,7 +171,7 @@ public class PayTests : StoreTest
         Assert.Equal("100", chest.moneyTexts[0].text);
         Assert.Equal("10", chest.moneyTexts[1].text);
         chest.OnDiamondClick(112);
-        Assert.True(Toast("钻石不足！无法扭蛋！"));
+        Assert.True(Toasted("钻石不足！无法扭蛋！"));
         EngineLoop.Frames(5);
         Assert.False(chest.AnimationPanel.activeSelf);
 
@@ -204,9 +204,9 @@ public class PayTests : StoreTest
         ChestManager chest = OpenChest();
         Server.AddFunds(UserManager.Instance.token, -450, 0);
         chest.OnCoinClick(111);
-        RunUntil(() => Toast("Not enough coins"));
+        RunUntil(() => Toasted("Not enough coins"));
         chest.OnCoinClick(111);
-        Assert.True(Toast(Text(153)));
+        Assert.True(Toasted(Text(153)));
         RunUntil(() => !chest.AnimationPanel.activeSelf, 400);
         Assert.Equal(500, CoinManager.Instance.CoinValue);
         Assert.Empty(EngineLoop.Errors);

@@ -111,26 +111,14 @@ public class ResultTests : GameTest
         return LanguageManager.Instance.Get(id).Replace("\\n", "\n");
     }
 
-    static bool Toasted(string text)
-    {
-        return Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
-    }
 
     /// <summary>Signs in and loads the English texts, as the welcome scene does before the lobby.</summary>
     static void SignIn()
     {
         SignInAsGuest();
-        GameManager.Instance.SelectLanguage = GameManager.Language.English;
-        bool done = false;
-        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => done = true));
-        RunUntil(() => done);
+        LoadTexts(GameManager.Language.English);
     }
 
-    static IEnumerator Then(IEnumerator first, System.Action next)
-    {
-        yield return first;
-        next();
-    }
 
     static List<string> Triggers(GameObject character)
     {

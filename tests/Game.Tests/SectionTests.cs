@@ -135,20 +135,7 @@ public class SectionTests : GameTest
         RunUntil(() => done);
     }
 
-    /// <summary>What the welcome scene does first: the language and its texts.</summary>
-    static void LoadTexts()
-    {
-        GameManager.Instance.SelectLanguage = GameManager.Language.English;
-        bool done = false;
-        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => done = true));
-        RunUntil(() => done);
-    }
 
-    static IEnumerator Then(IEnumerator first, System.Action next)
-    {
-        yield return first;
-        next();
-    }
 
     /// <summary>Loads the user again (as after sign-in) so SectionManager merges the records.</summary>
     static void Reload()
@@ -165,7 +152,7 @@ public class SectionTests : GameTest
     static SectionManager LoadSections(string records)
     {
         NewCanvas();
-        LoadTexts();
+        LoadTexts(GameManager.Language.English);
         bool done = false;
         SectionManager sections = SectionManager.Instance;
         sections.StartCoroutine(Then(TaskManager.Instance.LoadData(), () =>
@@ -190,7 +177,7 @@ public class SectionTests : GameTest
     [Fact]
     public void HomeShowsChaptersAndOpensTheTappedOne()
     {
-        LoadTexts();
+        LoadTexts(GameManager.Language.English);
         SignInAsGuest();
         Record("1-1", 1, 2, 3);
         Record("1-2", 1);
@@ -225,7 +212,7 @@ public class SectionTests : GameTest
     [Fact]
     public void LockedChapterShowsStarsNeededAndShopOpens()
     {
-        LoadTexts();
+        LoadTexts(GameManager.Language.English);
         SignInAsGuest();
         Record("1-1", 1);
         Record("1-2", 2);

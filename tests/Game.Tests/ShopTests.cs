@@ -23,9 +23,7 @@ public abstract class StoreTest : GameTest
             UserManager.Instance.token = JsonMapper.ToObject(text)["token"].ToString());
         RunUntil(() => !string.IsNullOrEmpty(UserManager.Instance.token));
         prepare?.Invoke(UserManager.Instance.token);
-        GameManager.Instance.SelectLanguage = GameManager.Language.English;
-        bool texts = false;
-        LanguageManager.Instance.StartCoroutine(Then(LanguageManager.Instance.LoadData(), () => texts = true));
+        LoadTexts(GameManager.Language.English);
         // The chip pictures of the first scene's ImageManager, kept across scenes.
         GameObject images = new GameObject("ImageManager");
         images.SetActive(false);
@@ -34,7 +32,6 @@ public abstract class StoreTest : GameTest
         SetField(imageManager, "ChipsSpriteList", new[] { NewSprite("1001"), NewSprite("1202") });
         images.SetActive(true);
         Reload();
-        Assert.True(texts);
     }
 
     /// <summary>Loads the user from the server as the welcome screen does, ending in the lobby (with its canvas).</summary>
@@ -63,11 +60,6 @@ public abstract class StoreTest : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == scene);
     }
 
-    static IEnumerator Then(IEnumerator work, Action done)
-    {
-        yield return work;
-        done();
-    }
 
     protected static void SetField(object target, string name, object value)
     {
@@ -142,8 +134,6 @@ public abstract class StoreTest : GameTest
         Assert.True(view != null, "no confirmation: " + text);
         return view;
     }
-
-    protected static bool Toast(string text) => UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == text);
 
     protected static string Text(int id) => LanguageManager.Instance.Get(id);
 }
