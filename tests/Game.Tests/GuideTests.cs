@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -27,6 +28,7 @@ public class GuideTests : GameTest
     {
         PlayScene scene = Open("1-1");
         Button workspace = scene.StartBtn.m_buttonArr[4];
+        scene.StartBtn.transform.localPosition = new Vector3(300, -200, 0);
         RunUntil(() => Shown(scene) == "Welcome to the block world!\nTap to continue.");
         Assert.False(workspace.interactable);
 
@@ -51,6 +53,27 @@ public class GuideTests : GameTest
         Assert.Equal("Add one more move block.", Shown(scene));
         scene.Tap("move");
         Assert.Equal("move,move,move", PlayScene.Names(scene.Main));
+
+        // The picture step shows its model and text in place of the text panel; a tap on it goes on.
+        GuidePictureItem pic = scene.Guide.guidePic;
+        Assert.Null(Shown(scene));
+        Assert.True(pic.gameObject.activeSelf);
+        Assert.Equal("Each move block walks the character one cell forward.\nTap to continue.", pic.ImageDialogText.text);
+        Assert.Equal("GuidePic_move(Clone)", pic.Blockshow.GetChild(0).name);
+        pic.OnPointerClick(new PointerEventData(EventSystem.current));
+        Assert.Equal(0, pic.Blockshow.childCount);
+        Assert.False(pic.gameObject.activeSelf);
+
+        // The highlight step closes a spotlight in on the start button; a tap goes on.
+        GuideHighlightItem highlight = scene.Guide.guideHighlight;
+        Assert.Equal("This is the start button.", Shown(scene));
+        Assert.True(highlight.gameObject.activeSelf);
+        Assert.Equal(new Vector4(300, -200, 0, 0), highlight.GuideMask.GetVector("_Center"));
+        Assert.Equal(600, highlight.GuideMask.GetFloat("_Silder"));
+        EngineLoop.Frames(60);
+        Assert.InRange(highlight.GuideMask.GetFloat("_Silder"), 150, 160);
+        Background(scene).onClick.Invoke();
+        Assert.False(highlight.gameObject.activeSelf);
 
         // The click step waits for the start button, then the guide closes and unlocks the workspace.
         Assert.Equal("Press the start button to run your program.", Shown(scene));

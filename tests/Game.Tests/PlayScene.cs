@@ -346,10 +346,15 @@ public sealed class PlayScene
         pic.BtnPre = Node("BtnPre", pic.transform, typeof(Button));
         pic.TipsImage = Node("TipsImage", pic.transform, typeof(Image)).GetComponent<Image>();
         pic.TipsAnimation = Rect(Node("TipsAnimation", pic.transform, typeof(Image)));
-        pic.m_GuidePicArr = new GuidePictureItem.GuidePicModel[0];
+        // One picture model: what the picture steps' "0-…" show under Blockshow.
+        GuidePictureItem.GuidePicModel picModel = new GuidePictureItem.GuidePicModel();
+        picModel.gameObject = Node("GuidePic_move", Assets);
+        picModel.modelV3 = new[] { Vector3.zero, Vector3.one };
+        pic.m_GuidePicArr = new[] { picModel };
 
         guide.guideHighlight = Item<GuideHighlightItem>("GuideHighlight", panel.transform, guide);
-        guide.guideHighlight.GetComponent<Image>().material = new Material(Shader.Find("UI/GuideMask"));
+        guide.guideHighlight.GuideMask = new Material(Shader.Find("UI/GuideMask"));
+        guide.guideHighlight.GetComponent<Image>().material = guide.guideHighlight.GuideMask;
         guide.guideHighlight.highlightIcon = Node("HighlightIcon", guide.guideHighlight.transform, typeof(Image));
         guide.guideHighlight.FingerImage = Node("FingerImage", guide.guideHighlight.transform, typeof(Image));
 

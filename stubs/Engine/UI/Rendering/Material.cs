@@ -94,6 +94,8 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
 
+        public Vector4 GetVector(string name) { return m_Vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
+
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 
         public Texture GetTexture(string name) { return m_Textures.TryGetValue(name, out Texture v) ? v : null; }
