@@ -52,7 +52,7 @@ public class BackKeyTests : GameTest
 
         PressBack();
         Assert.Equal("Confirm return?", Dialog().contentText.text);
-        Dialog().Confirm();
+        Dialog().TapConfirm();
         WaitForScene("welcome");
         Assert.Empty(EngineLoop.Errors);
     }
@@ -73,13 +73,13 @@ public class BackKeyTests : GameTest
         NewBackButton("");
         PressBack();
         Assert.Equal("确认关闭?", Dialog().contentText.text);
-        Dialog().Cancel();
+        Dialog().TapCancel();
         EngineLoop.Frames(40);
         Assert.Null(Dialog());
         Assert.False(EngineSettings.QuitRequested);
 
         PressBack();
-        Dialog().Confirm();
+        Dialog().TapConfirm();
         Assert.True(EngineSettings.QuitRequested);
         Assert.Equal("lobby", SceneManager.GetActiveScene().name);
     }
@@ -113,13 +113,13 @@ public class BackKeyTests : GameTest
         button.GetComponent<Button>().onClick.Invoke();
         EngineLoop.Frames(3);
         Assert.Equal("Go back to the home screen?", Dialog("BlocklyRootCanvas").contentText.text);
-        Dialog("BlocklyRootCanvas").Cancel();
+        Dialog("BlocklyRootCanvas").TapCancel();
         EngineLoop.Frames(60);
         Assert.Equal("telteNia", SceneManager.GetActiveScene().name);
 
         button.GetComponent<Button>().onClick.Invoke();
         EngineLoop.Frames(3);
-        Dialog("BlocklyRootCanvas").Confirm();
+        Dialog("BlocklyRootCanvas").TapConfirm();
         WaitForScene("home");
         Assert.Empty(EngineLoop.Errors);
     }

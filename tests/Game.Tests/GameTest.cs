@@ -5,6 +5,7 @@ using System.Linq;
 using Server;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -97,4 +98,16 @@ public abstract class GameTest : IDisposable
     {
         Assert.True(EngineLoop.RunUntil(cond, maxFrames, 2), "the condition was not reached");
     }
+}
+
+/// <summary>Taps a dialog's buttons through their own click event, as a player does.</summary>
+public static class DialogTaps
+{
+    public static void TapConfirm(this DefalutAlertView view) => Tap(view, "ConfirmButton");
+
+    public static void TapCancel(this DefalutAlertView view) => Tap(view, "CancelButton");
+
+    public static void TapClose(this AlertView view) => view.closeButton.GetComponent<Button>().onClick.Invoke();
+
+    static void Tap(DefalutAlertView view, string button) => view.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 }

@@ -57,17 +57,17 @@ public class PayTests : StoreTest
         Assert.False(items[0].saleText.transform.parent.gameObject.activeSelf);
 
         items[1].button.onClick.Invoke();
-        Confirmation(string.Format(Text(84), 50, "550")).Confirm();
+        Confirmation(string.Format(Text(84), 50, "550")).TapConfirm();
         RunUntil(() => CoinManager.Instance.CoinValue == 1050);
         Assert.Equal(10, CoinManager.Instance.DiamondValue);
         Assert.True(Toasted(Text(85)));
         items[0].button.onClick.Invoke();
-        Confirmation(string.Format(Text(84), 10, "100")).Confirm();
+        Confirmation(string.Format(Text(84), 10, "100")).TapConfirm();
         RunUntil(() => CoinManager.Instance.CoinValue == 1150);
         Assert.Equal(0, CoinManager.Instance.DiamondValue);
 
         items[2].button.onClick.Invoke();
-        Confirmation(Text(83)).Confirm();
+        Confirmation(Text(83)).TapConfirm();
         PayItem[] gems = Items(OpenPay(PayRequireModel.PayMode.Gem));
         Assert.Equal(4, gems.Length);
         Reload();
@@ -88,10 +88,10 @@ public class PayTests : StoreTest
         Assert.Equal("¥6", items[0].priceLabel.text);
         Assert.False(items[0].priceImage.gameObject.activeSelf);
         items[0].button.onClick.Invoke();
-        Confirmation(Text(86)).Cancel();
+        Confirmation(Text(86)).TapCancel();
         Dialog("BindingView");
         items[0].button.onClick.Invoke();
-        Confirmation(Text(86)).Confirm();
+        Confirmation(Text(86)).TapConfirm();
         EngineLoop.Frames(2);
         Assert.Contains(Object.FindObjectsOfType<AlertView>(), a => a.msg == Text(91));
 
@@ -101,20 +101,20 @@ public class PayTests : StoreTest
             PayViewController pay = OpenPay(PayRequireModel.PayMode.Gem);
             RunUntil(() => Items(pay).Length == 4);
             Items(pay)[3].button.onClick.Invoke();
-            Confirmation(Text(86)).Confirm();
+            Confirmation(Text(86)).TapConfirm();
             Assert.True(Toasted(Text(96)));
             RunUntil(() => Toasted(Text(95)));
 
             StandInBilling.PayNextPurchase = true;
             Items(pay)[3].button.onClick.Invoke();
-            Confirmation(Text(86)).Confirm();
+            Confirmation(Text(86)).TapConfirm();
             RunUntil(() => Toasted(Text(97)));
             RunUntil(() => Object.FindObjectsOfType<DefalutAlertView>().Any(v => v.content == Text(98)), 600);
 
             EngineSettings.Platform = RuntimePlatform.Android;
             pay = OpenPay(PayRequireModel.PayMode.Gem);
             Items(pay)[1].button.onClick.Invoke();
-            Confirmation(Text(86)).Confirm();
+            Confirmation(Text(86)).TapConfirm();
             EngineLoop.RunUntil(() => false, 30, 2);
         }
         finally

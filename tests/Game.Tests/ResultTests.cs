@@ -248,9 +248,9 @@ public class ResultTests : GameTest
         // No server answers: the upload fails and offers a retry, which uploads again.
         EngineSettings.ServerUrl = url.Replace(":" + Server.Port, ":" + global::Server.GameServer.FreePort());
         DefalutAlertView first = Confirm(Text(164));
-        first.Confirm();
+        first.TapConfirm();
         RunUntil(() => first == null);
-        Confirm(Text(164)).Cancel();
+        Confirm(Text(164)).TapCancel();
         WaitForScene("home");
         Assert.Equal(coins, CoinManager.Instance.CoinValue);
         Assert.Equal(1, SectionManager.Instance.MapIndex["1-3"].state);
@@ -271,7 +271,7 @@ public class ResultTests : GameTest
             EngineLoop.Frame();
             scene.Tap("move", "move", "move");
             EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
-            Confirm("通关且保存提示成功, 点击确认返回编辑器界面, 取消返回主界面").Confirm();
+            Confirm("通关且保存提示成功, 点击确认返回编辑器界面, 取消返回主界面").TapConfirm();
             WaitForScene("mapEditor");
             GameModel saved = GameModel.LoadFromJson(System.IO.File.ReadAllText(file));
             List<BlockData> program = JsonMapper.ToObject<List<BlockData>>(saved.blockyData);

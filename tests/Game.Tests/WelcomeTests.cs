@@ -137,7 +137,7 @@ public class WelcomeTests : GameTest
         AlertView notice = Object.FindObjectOfType<AlertView>();
         Assert.Equal("A new version is available", notice.msg);
         Assert.True(notice.closeButton.activeSelf);
-        notice.close();
+        notice.TapClose();
         RunUntil(() => notice == null);
         Assert.True(welcome.m_audioSource.isPlaying);
         Assert.Empty(EngineLoop.Errors);
@@ -235,7 +235,7 @@ public class WelcomeTests : GameTest
         AlertView update = Object.FindObjectsOfType<AlertView>().Single(a => a.content == null);
         Assert.Equal("当前版本过旧，请更新后再使用", update.msg);
         Assert.False(update.closeButton.activeSelf);
-        update.close();
+        update.TapClose();
         EngineLoop.Frames(30);
         Assert.True(update != null);
         Assert.True(welcome.m_sprites[0].gameObject.activeSelf);

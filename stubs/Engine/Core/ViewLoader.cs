@@ -1,8 +1,9 @@
 // Stand-in for the game engine's prefab assets (UnityEngine): builds a non-live GameObject tree from
-// a plain JSON view file (format in notes/CONTRACT.md: name, active, rect, tag, layer, components
-// [{type, enabled, fields}], children). Field values: JSON values, {"ref": "path/in/view", "type": T}
-// for objects of the view, {"resource": "Resources/path"} (or a plain string for an Object-typed
-// field) for other assets.
+// a plain JSON view file (nodes of name, active, rect, tag, layer, components [{type, enabled, fields}],
+// children). Field values: JSON values, {"ref": "path/in/view", "type": T} for objects of the view,
+// {"resource": "Resources/path"} (or a plain string for an Object-typed field) for other assets. A
+// Button's click calls, as the engine's prefab holds them: "onClick": {"m_PersistentCalls":
+// [{"m_Target": {"ref": ..., "type": T}, "m_MethodName": "PublicMethodWithNoArguments"}]}.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,7 @@
 // Stand-in for the game engine's UnityEngine.Events (UnityEvent, UnityEvent<T...>, UnityAction):
-// plain lists of runtime listeners called in the order they were added. No persistent (editor-wired) calls.
+// plain lists of runtime listeners called in the order they were added. Persistent (editor-wired) calls,
+// which a view file gives as m_PersistentCalls [{m_Target, m_MethodName}], call a public method with no
+// arguments on their target, before the runtime listeners, as the engine does.
 using System;
 using System.Collections.Generic;
 
@@ -12,9 +14,28 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+    }
+
+    [Serializable]
     public abstract class UnityEventBase
     {
         readonly List<Delegate> m_Listeners = new List<Delegate>();
+        List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target != null)
+                {
+                    ((Action)Delegate.CreateDelegate(typeof(Action), call.m_Target, call.m_MethodName))();
+                }
+            }
+        }
 
         protected void AddDelegate(Delegate call)
         {
@@ -49,6 +70,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Snapshot())
             {
                 ((UnityAction)d)();
