@@ -12,7 +12,8 @@ public class AndroidBackButton : MonoBehaviour {
 		{
 			// An open pop-up takes the back key first, so only the top pop-up closes and nothing
 			// else happens.
-			PopAnimation popIns = GameObject.Find (canvas).GetComponentInChildren<PopAnimation>();
+			PopAnimation[] pops = GameObject.Find (canvas).GetComponentsInChildren<PopAnimation>();
+			PopAnimation popIns = pops.Length > 0 ? pops[pops.Length - 1] : null;
 			if (popIns != null) {
 				popIns.close ();
 			} else {

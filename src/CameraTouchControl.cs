@@ -175,7 +175,7 @@ public class CameraTouchControl : MonoBehaviour
                 normalDistance = MouseZoomMax;
             }
 
-            transform.position = normalized * normalDistance;
+            transform.position = normalized * normalDistance + CameraTarget;
         }
 
         // Runs every frame that is not returned early, so the camera keeps facing the anchor after
@@ -246,7 +246,7 @@ public class CameraTouchControl : MonoBehaviour
                 normalDistance = MouseZoomMax;
             }
 
-            transform.position = normalized * normalDistance;
+            transform.position = normalized * normalDistance + CameraTarget;
         }
         //按下鼠标中键则
         else if (Input.GetMouseButtonDown(2))

@@ -93,17 +93,13 @@ public class VersionManager : SingletonTemplate<VersionManager>
         string pathName = filePath + "/version.json";
         FileDataModelList localMD5 = new FileDataModelList();
         Debug.Log(pathName);
-        // With no local version.json this is a first run: remoteMD5 is ignored and a fixed set of
-        // 12 files is queued.
+        // With no local version.json this is a first run: every file of remoteMD5 is queued.
         if (!File.Exists(pathName))
         {
             //如果本地的Md5文件不存在，直接下载资源
-            for (int i = 0; i < 12; i++)
+            if (remoteMD5 != null)
             {
-                FileDataModel file = new FileDataModel();
-                file.file = "test_file_" + i + ".json";
-                file.url = "https://box.boxhost.example/client_config.json";
-                needUpdateFiles.Add(file);
+                needUpdateFiles.AddRange(remoteMD5.files);
             }
             // The MD5 file is written only after the whole queue finishes, so an interrupted run
             // starts from scratch next time.

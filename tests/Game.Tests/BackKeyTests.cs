@@ -33,8 +33,8 @@ public class BackKeyTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == name, 300);
     }
 
-    // J22: in the lobby the back key first closes the open pop-up, then asks before leaving, and
-    // on the confirmation loads its scene.
+    // J22: in the lobby the back key first closes the open pop-ups, the one on top first, then
+    // asks before leaving, and on the confirmation loads its scene.
     [Fact]
     public void BackKeyClosesThePopupThenConfirmsLeavingTheLobby()
     {
@@ -43,8 +43,13 @@ public class BackKeyTests : GameTest
         NewCanvas();
         NewBackButton("welcome");
         AlertView popup = AlertViewManager.ShowWithoutTitle("Settings");
+        AlertView picker = AlertViewManager.ShowWithoutTitle("Language");
         EngineLoop.Frames(3);
 
+        PressBack();
+        EngineLoop.Frames(40);
+        Assert.True(picker == null);
+        Assert.True(popup != null);
         PressBack();
         EngineLoop.Frames(40);
         Assert.True(popup == null);

@@ -13,11 +13,7 @@ public class ConfigUpdateTests : GameTest
     public void ChangedFilesAreDownloaded()
     {
         NewCanvas();
-        FileDataModelList remote;
-        using (HttpClient client = new HttpClient())
-        {
-            remote = JsonUtility.FromJson<FileDataModelList>(client.GetStringAsync(Server.Url + "client_config.json").Result);
-        }
+        FileDataModelList remote = RemoteList();
         string folder = Application.persistentDataPath;
         Directory.CreateDirectory(folder);
         FileDataModelList local = new FileDataModelList();
@@ -49,5 +45,28 @@ public class ConfigUpdateTests : GameTest
         Assert.False(File.Exists(Path.Combine(folder, "..", "outside.json")));
         Assert.False(done);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    // J23 on a first run (no version.json yet): every file of the server's list is downloaded.
+    [Fact]
+    public void FirstRunDownloadsEveryListedFile()
+    {
+        FileDataModelList remote = RemoteList();
+        bool done = false;
+        EngineLoop.Run(() => VersionManager.Instance.Init(remote, () => done = true));
+        RunUntil(() => done);
+
+        string folder = Application.persistentDataPath;
+        Assert.Equal(remote.files.Select(f => f.file).OrderBy(f => f), Directory.GetFiles(folder).Select(Path.GetFileName).Where(f => f != "version.json").OrderBy(f => f));
+        Assert.Equal(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Config", "map.json")), File.ReadAllText(Path.Combine(folder, "map.json")));
+        Assert.Contains(remote.files[0].MD5, File.ReadAllText(Path.Combine(folder, "version.json")));
+    }
+
+    static FileDataModelList RemoteList()
+    {
+        using (HttpClient client = new HttpClient())
+        {
+            return JsonUtility.FromJson<FileDataModelList>(client.GetStringAsync(Server.Url + "client_config.json").Result);
+        }
     }
 }

@@ -121,14 +121,15 @@ public class TouchTests : GameTest
     }
 
     // The model viewer's camera orbits its anchor with one finger, the pitch held in
-    // [yMinLimit, yMaxLimit], and pinches within [MouseZoomMin, MouseZoomMax].
+    // [yMinLimit, yMaxLimit], and pinches within [MouseZoomMin, MouseZoomMax] of that anchor.
     [Fact]
     public void ModelCameraOrbitsAndZoomsWithinItsLimits()
     {
         GameObject anchor = new GameObject("Model");
+        anchor.transform.position = new Vector3(0, 1, 2);
         GameObject go = new GameObject("Main Camera");
         go.SetActive(false);
-        go.transform.position = new Vector3(0, 0, -10);
+        go.transform.position = new Vector3(0, 1, -8);
         CameraTouchControl camera = go.AddComponent<CameraTouchControl>();
         camera.target = anchor.transform;
         camera.yMinLimit = 10;
@@ -139,17 +140,17 @@ public class TouchTests : GameTest
         Play(T(0, 350, 200, TouchPhase.Moved, 50, -100));
         Assert.Equal(20f, go.transform.eulerAngles.x, 2);
         Assert.Equal(10f, go.transform.eulerAngles.y, 2);
-        Assert.Equal(10f, go.transform.position.magnitude, 3);
+        Assert.Equal(10f, Vector3.Distance(go.transform.position, anchor.transform.position), 3);
         Play(T(0, 350, 500, TouchPhase.Moved, 0, 300));
         Assert.Equal(10f, go.transform.eulerAngles.x, 2);
 
         Play(T(0, 350, 500, TouchPhase.Stationary), T(1, 550, 500, TouchPhase.Began));
         Play(T(0, 350, 500, TouchPhase.Stationary), T(1, 650, 500, TouchPhase.Moved));
-        Assert.Equal(5f, go.transform.position.magnitude, 3);
+        Assert.Equal(5f, Vector3.Distance(go.transform.position, anchor.transform.position), 3);
         Play(T(0, 350, 500, TouchPhase.Stationary), T(1, 1050, 500, TouchPhase.Moved));
-        Assert.Equal(5f, go.transform.position.magnitude, 3);
+        Assert.Equal(5f, Vector3.Distance(go.transform.position, anchor.transform.position), 3);
         Play(T(0, 350, 500, TouchPhase.Stationary), T(1, 450, 500, TouchPhase.Moved));
-        Assert.Equal(20f, go.transform.position.magnitude, 3);
+        Assert.Equal(20f, Vector3.Distance(go.transform.position, anchor.transform.position), 3);
         Assert.Equal(10f, go.transform.eulerAngles.x, 2);
         Assert.Equal(10f, go.transform.eulerAngles.y, 2);
         Assert.Empty(EngineLoop.Errors);
