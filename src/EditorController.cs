@@ -177,6 +177,11 @@ public class EditorController : MonoBehaviour
         }
         levelController.OfficialMode.SetActive(editorRequireModel.type == EditorRequireModel.EditorForWho.Official);
         editroHistoryController.Record();
+
+        foreach (Toggle toggle in editorModeToggles)
+        {
+            toggle.onValueChanged.AddListener((isOn) => OnToggleClick(toggle, null));
+        }
     }
 
     /// <summary>

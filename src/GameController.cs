@@ -68,7 +68,7 @@ public class GameController : MonoBehaviour
     public Task Restart()
     {
         config.cameraController.gameObject.SetActive(true);
-        config.gameState = GameConfig.GameState.Normal;
+        if (config.gameState == GameConfig.GameState.Tip) config.gameState = GameConfig.GameState.Normal;
 
         TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
         builderController.map.GetComponent<MapGrid>().DestroyMap();

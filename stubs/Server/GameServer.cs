@@ -273,10 +273,6 @@ namespace Server
             {
                 return ConfigFile(path.Substring("/config/".Length));
             }
-            if (method == "GET" && path.StartsWith("/qiniu/files/"))
-            {
-                return StoredFile(path.Substring("/qiniu/files/".Length));
-            }
             if ((method == "PUT" || method == "POST") && path.StartsWith("/qiniu/upload/"))
             {
                 return Upload(path.Substring("/qiniu/upload/".Length), request.Headers["Authorization"], rawBody);
@@ -406,8 +402,9 @@ namespace Server
                 uploadTokens[token] = filename;
                 data.Add(new JsonObject { ["token"] = token, ["filename"] = filename });
             }
-            // The game joins bucket_url + "/" + filename for the file's public address.
-            return Json(new JsonObject { ["bucket_url"] = Url + "qiniu/files", ["data"] = data });
+            // The game joins bucket_url + "/" + filename for the file's public address: the storage
+            // address the game is written for, which reaches this server through GAME_SERVER_URL.
+            return Json(new JsonObject { ["bucket_url"] = "https://static.zendenix.cn", ["data"] = data });
         }
 
         /// <summary>An upload token is good for the one key it was issued with.</summary>

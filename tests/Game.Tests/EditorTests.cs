@@ -35,7 +35,7 @@ public class EditorTests : GameTest
 
         public void Mode(string name)
         {
-            modes[name].isOn = true;
+            modes[name].OnPointerClick(null);
         }
 
         Vector3 Screen(Vector3 cell)
@@ -196,11 +196,11 @@ public class EditorTests : GameTest
         s.ui.editorUIPrefab = item;
         s.ui.editorUILinePrefab = Prefab("Line", null, typeof(Text));
         s.ui.editorUIGridPrefab = Prefab("Grid");
+        ToggleGroup modePanel = Panel("ModePanel").GetComponent<ToggleGroup>();
         foreach (string mode in new[] { "BUILD", "DESTORY", "ROTATE" })
         {
             Toggle toggle = new GameObject(mode).AddComponent<Toggle>();
-            toggle.group = Panel("ModePanel").GetComponent<ToggleGroup>();
-            toggle.onValueChanged.AddListener(on => s.editor.OnToggleClick(toggle, null));
+            toggle.group = modePanel;
             s.modes[mode] = toggle;
         }
         s.editor.editorModeToggles = s.modes.Values.ToArray();
@@ -448,27 +448,28 @@ public class EditorTests : GameTest
     }
 
     // J17 save and load (Official): Save uploads the level through UploadManager to the server
-    // stand-in's storage; Reload by the uploaded file's URL rebuilds it.
+    // stand-in's storage; Reload by the address the upload reports rebuilds it.
     [Fact]
     public void OfficialLevelUploadedAndLoadedByUrl()
     {
         EditorScene s = OpenEditor(new EditorRequireModel { type = EditorRequireModel.EditorForWho.Official });
         Assert.True(s.level.OfficialMode.activeSelf);
         StringWriter log = new StringWriter();
-        Server.Log = log;
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        EngineSettings.Quiet = false;
         try
         {
             BuildRow(s);
             s.level.filename.text = "3-1";
             s.editor.Save();
             RunUntil(() => UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == "云端保存成功!"));
-            string key = log.ToString().Split('\n').Select(l => l.Trim())
-                .Single(l => l.StartsWith("PUT /qiniu/upload/")).Split(' ')[1].Substring("/qiniu/upload/".Length);
-            Assert.StartsWith("teltenia/consumer-config-101", key);
+            string url = log.ToString().Split('\n').Select(l => l.Trim()).Last(l => l.StartsWith("[Log] http")).Substring("[Log] ".Length);
+            Assert.Contains("/teltenia/consumer-config-101", url);
 
             s.Mode("DESTORY");
             s.Drag(new Vector3(1, 0, 1), new Vector3(3, 1, 1));
-            s.level.filename.text = "https://static.zendenix.cn/" + key;
+            s.level.filename.text = url;
             s.editor.Reload();
             RunUntil(() => s.builder.characters.Count == 1 && s.level.GetLevelName() == "3-1");
             Assert.Equal(4, s.builder.GetAllCells().Count);
@@ -476,7 +477,8 @@ public class EditorTests : GameTest
         }
         finally
         {
-            Server.Log = null;
+            Console.SetOut(console);
+            EngineSettings.Quiet = true;
         }
     }
 

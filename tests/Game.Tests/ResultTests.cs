@@ -269,6 +269,13 @@ public class ResultTests : GameTest
             PlayScene scene = PlayScene.Open(new telteNiaRequireModel { levelConfig = model, editorMode = EditorRequireModel.EditorForWho.Official });
             Assert.Equal(GameConfig.GameState.Test, scene.Config.gameState);
             EngineLoop.Frame();
+            // A first try that falls short, then Reset: the editor's Test state stays.
+            scene.Tap("move");
+            EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
+            EngineLoop.Frames(100);
+            scene.ResetBtn.ResetBtnClick();
+            Assert.Equal(GameConfig.GameState.Test, scene.Config.gameState);
+            EngineLoop.Frames(100);
             scene.Tap("move", "move", "move");
             EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
             Confirm("通关且保存提示成功, 点击确认返回编辑器界面, 取消返回主界面").TapConfirm();
