@@ -28,7 +28,7 @@ namespace UnityEngine.Events
 
         protected void InvokePersistent()
         {
-            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            foreach (PersistentCall call in m_PersistentCalls)
             {
                 if (call.m_Target != null)
                 {
