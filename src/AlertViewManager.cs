@@ -73,8 +73,9 @@ public class AlertViewManager : MonoBehaviour {
 		LoadingViewObj.transform.localScale = Vector3.one;
 		LoadingViewObj.transform.localPosition = Vector3.zero;
 
-        // Only the latest loading view is tracked. Opening a second one leaves the first without a
-        // handle.
+        // Only the latest loading view is tracked, so a second one closes the first rather than
+        // leave it without a handle.
+        if (loadingView != null) Destroy(loadingView);
         loadingView = LoadingViewObj;
         return LoadingViewObj;
     } 

@@ -212,7 +212,8 @@ public class BindingViewController : MonoBehaviour {
             }
             AlertViewManager.ShowToast(LanguageManager.Instance.Get(131));
             // The first tick comes after one second, then one per second, and captchaCooling stops
-            // itself.
+            // itself. A second reply keeps to the one countdown.
+            CancelInvoke("captchaCooling");
             InvokeRepeating("captchaCooling", 1, 1f);
             isGotCaptcha = true;
             return;

@@ -83,7 +83,7 @@ public class BlockDataController: MonoBehaviour
          var codePanel = WorkspaceManager.Instance.start_btn.targetPanels;
          //此处注意，这是一个嵌套循环，当进入到子循环，会进行判断，找到对应目录表，如果循环结束还是没有找到，则把集合的
          //rList.Count,并把数据清除， lenIndex被清除后从0开始在此循环
-         while (_bLists.Count > 0)
+         while (_bLists.Count > 0 && codePanel.Count > 0)
          {
             for (int j = 0; j < codePanel.Count; j++)
             {

@@ -264,7 +264,7 @@ public class BookManager : MonoBehaviour
     {
         if (m_tween != null)
         {
-            m_tween.Complete();
+            m_tween.Kill();
         }
     }
 

@@ -328,9 +328,9 @@ public class BoxCharacter : MonoBehaviour
                 break;
         }
         Vector3 next = transform.localEulerAngles + toward;
-        // faceVector is set right away from the rounded target angle, before the rotation tween
-        // finishes.
-        int target = (int)Mathf.Round(next.y);
+        // faceVector is set right away from the rounded target angle, taken below 360, before the
+        // rotation tween finishes.
+        int target = (int)Mathf.Round(next.y) % 360;
         RotateTo(target);
 
         transform.DOLocalRotate(next, rotateDuration* (1 / GameController.gameSpeed)).OnComplete(()=> {

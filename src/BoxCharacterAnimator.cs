@@ -36,13 +36,25 @@ public class BoxCharacterAnimator : MonoBehaviour
                 // The idle wait before re-walking is 220 ms scaled by speed. For example, at speed
                 // 2 the wait is 110 ms.
                 walkWaitTime = (int)(220 / animator.speed);
-                // Button index 3 of the start bar re-reads gameSpeed. Each call adds another
-                // listener.
-                WorkspaceManager.Instance.start_btn.m_buttonArr[3].onClick.AddListener(() => {
-                    animator.speed = GameController.gameSpeed;
-                    walkWaitTime = (int)(220 / animator.speed);
-                });
+                // Button index 3 of the start bar re-reads gameSpeed. The listener is added once and
+                // removed when the character is destroyed.
+                WorkspaceManager.Instance.start_btn.m_buttonArr[3].onClick.RemoveListener(OnSpeedClick);
+                WorkspaceManager.Instance.start_btn.m_buttonArr[3].onClick.AddListener(OnSpeedClick);
             }
+        }
+    }
+
+    void OnSpeedClick()
+    {
+        animator.speed = GameController.gameSpeed;
+        walkWaitTime = (int)(220 / animator.speed);
+    }
+
+    void OnDestroy()
+    {
+        if (WorkspaceManager.Instance != null)
+        {
+            WorkspaceManager.Instance.start_btn.m_buttonArr[3].onClick.RemoveListener(OnSpeedClick);
         }
     }
 

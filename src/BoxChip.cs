@@ -73,8 +73,8 @@ public class BoxChip : MonoBehaviour
             return;
         }
 
-        // No isPicked check, so every trigger entry while still active picks again and reports
-        // again.
+        // A chip is picked and reported once, though it stays active while it shrinks.
+        if (isPicked) return;
         Pick();
 
         if (type == Type.Chip)

@@ -146,7 +146,7 @@ public class ChestManager : MonoBehaviour
         PlayMusicEffect(4);
         yield return new WaitForSeconds(0.2f);
         // Polls for the reply each second; on the third miss the panel closes and the count
-        // resets.
+        // resets, and a later reply opens it again with the prizes.
         while (m_curData == null)
         {
             yield return new WaitForSeconds(1);
@@ -342,6 +342,12 @@ public class ChestManager : MonoBehaviour
             else
             {
                 SingletonTemplate<CoinManager>.Instance.PayDiamond(m_maxPay[1]);
+            }
+            // A reply that comes after the wait gave up and closed the panel is shown now.
+            if (!AnimationPanel.activeSelf)
+            {
+                AnimationPanel.SetActive(true);
+                StartCoroutine("AfterPlayBlinkAndResult");
             }
         }, (error, message) =>
         {

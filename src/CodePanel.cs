@@ -236,10 +236,10 @@ public class CodePanel : MonoBehaviour
         {
             Debug.Log(m_scrollRect.verticalNormalizedPosition);
         }
-        if (Input.GetKeyDown(KeyCode.Q))
+        if (Input.GetKeyDown(KeyCode.Q) && PosArr != null)
         {
-            // Cycles the test index through PosArr and wraps to 0; PosArr must already be filled
-            // by InitHL_GPSPos.
+            // Cycles the test index through PosArr and wraps to 0, once InitHL_GPSPos has filled
+            // it.
             testindex = testindex + 1 == PosArr.Length ? 0 : testindex + 1;
             ChangeHL_GPSPOS(testindex);
         }
@@ -477,7 +477,7 @@ public class CodePanel : MonoBehaviour
             {
                 childPanel.draggingInCurrentPanel = false;
             }
-            removePanelInBlock(child.gameObject);
+            removeDraggingTagInBlock(child.gameObject);
         }
     }
 

@@ -37,8 +37,8 @@ public class CoinManager : SingletonTemplate<CoinManager> {
 		}
 		AssetModel[] items = JsonMapper.ToObject<AssetModel[]> (JsonMapper.ToJson (assets));
 		foreach (var item in items) {
-			// An id missing from itemsDict throws here rather than failing the null check.
-			if (SingletonTemplate<ItemManager>.Instance.itemsDict [item.itemId] != null) {
+			// An id missing from itemsDict is skipped.
+			if (SingletonTemplate<ItemManager>.Instance.itemsDict.ContainsKey (item.itemId)) {
 				SingletonTemplate<ItemManager>.Instance.itemsDict [item.itemId].quantity = item.itemCount;
 			}
 		}

@@ -162,7 +162,7 @@ public class EditorCameraController : MonoBehaviour
 
     void resetCameraDistance()
     {
-        var t = 10f;
+        var t = 1f;
         DOTween.To(() => body.m_CameraDistance, x => body.m_CameraDistance = x, Mathf.Clamp(body.m_CameraDistance, minZoom + t, maxZoom - t), 0.2f).SetEase(Ease.OutCirc);
     }
 }

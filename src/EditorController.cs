@@ -542,8 +542,8 @@ public class EditorController : MonoBehaviour
     /// <param name="name"></param>
     void IncreaseEditorUIItemCount(string name)
     {
-        Debug.Log(name + "    " + editorUIItem.gameObject.name);
-        if (name == editorUIItem.gameObject.name)
+        Debug.Log(name + "    " + editorUIItem?.gameObject.name);
+        if (editorUIItem != null && name == editorUIItem.gameObject.name)
         {
             editorUIItem.IncreaseCount();
         }
@@ -646,6 +646,7 @@ public class EditorController : MonoBehaviour
                AlertViewManager.ShowToast("云端保存成功!");
            }, () =>
            {
+               AlertViewManager.ShowToast("云端保存失败!");
 
            });
         }

@@ -82,7 +82,7 @@ public class EditorUIController : MonoBehaviour
                 }
                 // Only the first transfer entry in a grid gets a button. Later consecutive
                 // transfer variants are skipped.
-                if (stuff.filename.StartsWith("Event_Transfer_") && old.transform.GetChild(old.transform.childCount - 1).name.StartsWith("Event_Transfer_"))
+                if (stuff.filename.StartsWith("Event_Transfer_") && old.transform.childCount > 0 && old.transform.GetChild(old.transform.childCount - 1).name.StartsWith("Event_Transfer_"))
                 {
                     continue;
                 }

@@ -95,7 +95,7 @@ public class GameManager : SingletonTemplate<GameManager> {
 		SingletonTemplate<UserManager>.Instance.UID = _data [0].ToString();
 		SingletonTemplate<UserManager>.Instance.username = _data [1].ToString()+"-"+_data [2].ToString();
 		// A user counts as bound only with a non-empty phone number.
-		if (string.IsNullOrEmpty(_data[3].ToString())) {
+		if (string.IsNullOrEmpty(_data[3]?.ToString())) {
 			SingletonTemplate<UserManager>.Instance.isBound = false;
 		} else {
 			SingletonTemplate<UserManager>.Instance.isBound = true;

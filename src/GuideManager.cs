@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -364,8 +365,9 @@ public class GuideManager : MonoBehaviour
     /// <param name="_flag">使其为：可点击/不可点击</param>
     private void HideButtonClick(string[] _maskArr, bool _flag = false)
     {
-        // Remembered so the same buttons can be re-enabled when the guide ends.
-        restButtonArr = _maskArr;
+        // Each step's buttons are added to the ones remembered, so all of them are re-enabled when
+        // the guide ends.
+        restButtonArr = _flag || restButtonArr == null ? _maskArr : restButtonArr.Concat(_maskArr).ToArray();
         for (int i = 0; i < _maskArr.Length; i++)
         {
             GameObject.Find(_maskArr[i]).GetComponent<Button>().interactable = _flag;

@@ -99,13 +99,14 @@ public class ResultController : MonoBehaviour
                     // 显示加星星
                     stars[i].SetActive(true);
                     // 达成任务，进度条显示为充满
+                    int index = i;
                     DOTween.To(() =>
                         {
-                            return m_tickImageArr[i].fillAmount;
+                            return m_tickImageArr[index].fillAmount;
                         },
                         (x) =>
                         {
-                            m_tickImageArr[i].fillAmount = x;
+                            m_tickImageArr[index].fillAmount = x;
                         },
                         1f,
                         0.5f

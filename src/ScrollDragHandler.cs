@@ -109,10 +109,11 @@ public class ScrollDragHandler : MonoBehaviour, IBeginDragHandler, IEndDragHandl
                 offset = offsetTemp;
             }
         }
-        // Inverse of the mapping in updateContent: stop index i shows count posList.Count + 1 - i.
-        currentIndex = posList.Count + 1 - index;
+        // Inverse of the mapping in updateContent: stop index i shows count posList.Count + 1 - i,
+        // kept within the offered 2 to 12 so a padding stop settles on the nearest option.
+        currentIndex = Mathf.Clamp(posList.Count + 1 - index, 2, 12);
         setCurrentOption(currentIndex);
-        targetVertical = posList[index];
+        targetVertical = posList[posList.Count + 1 - currentIndex];
         isDragging = false;
         startTime = 0;
         stopMove = false;

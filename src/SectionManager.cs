@@ -142,7 +142,7 @@ public class SectionManager : SingletonTemplate<SectionManager>
         {
             string nextMap = lastsec.ToString() + '-' + (lastmap + 1).ToString();
 
-            MapIndex[nextMap].state = 2;
+            MapIndex[nextMap].state = Mathf.Max(MapIndex[nextMap].state, 2);
         }
 
         // Compares total stars, not stars earned in this section. Section ids are expected to run
@@ -150,7 +150,7 @@ public class SectionManager : SingletonTemplate<SectionManager>
         if (lastsec + 1 <= SectionIndex.Count && ownStars >= SectionIndex[lastsec].passStar)
         {
             string nextSec = (lastsec + 1).ToString() + '-' + '1';
-            MapIndex[nextSec].state = 2;
+            MapIndex[nextSec].state = Mathf.Max(MapIndex[nextSec].state, 2);
             lastsec += 1;
         }
 
@@ -228,7 +228,7 @@ public class SectionManager : SingletonTemplate<SectionManager>
                 }
 
                 targetLevel = fullSections[currentSec - 1].level[index + 1].levelId;
-                MapIndex[targetLevel].state = 2;
+                MapIndex[targetLevel].state = Mathf.Max(MapIndex[targetLevel].state, 2);
 
                 NextLevelID = targetLevel;
                 break;
@@ -244,7 +244,7 @@ public class SectionManager : SingletonTemplate<SectionManager>
             if (currentSec + 1 <= SectionIndex.Count)
             {
                 targetLevel = (currentSec + 1).ToString() + '-' + '1';
-                MapIndex[targetLevel].state = 2;
+                MapIndex[targetLevel].state = Mathf.Max(MapIndex[targetLevel].state, 2);
             }
             else
             {

@@ -107,7 +107,11 @@ public class ShopManager : SingletonTemplate<ShopManager>
 
         // A character's name in the config must exactly match a GameManager.Character name, or
         // Enum.Parse throws.
-        SingletonTemplate<GameManager>.Instance.currentCharacter = (GameManager.Character)Enum.Parse(typeof(GameManager.Character), SpriteIndex[tempCharId].name);
+        // A character id missing from SpriteIndex was reported above and keeps the current one.
+        if (SpriteIndex.ContainsKey(tempCharId))
+        {
+            SingletonTemplate<GameManager>.Instance.currentCharacter = (GameManager.Character)Enum.Parse(typeof(GameManager.Character), SpriteIndex[tempCharId].name);
+        }
         SingletonTemplate<GameManager>.Instance.currentSkin = skinId.ToString();
 
         if (purchasedItem == null) return;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -96,7 +97,7 @@ public class SimpleObjectPool : MonoBehaviour {
         if (shouldClearItem) {
             // clear repeat's children
             Transform pannel = toReturn.transform.Find("Panel").transform;
-            foreach (Transform child in pannel) {
+            foreach (Transform child in pannel.Cast<Transform>().ToArray()) {
                 // Detaching first removes the children from the panel at once; Destroy only takes
                 // effect at frame end.
                 child.SetParent(null, false);
@@ -173,7 +174,7 @@ public class SimpleObjectPool : MonoBehaviour {
         if (shouldClearItem) {
             // clear if's children
             Transform pannel = toReturn.transform.Find("Panel").transform;
-            foreach (Transform child in pannel) {
+            foreach (Transform child in pannel.Cast<Transform>().ToArray()) {
                 child.SetParent(null, false);
                 Destroy(child.gameObject);
             }
@@ -200,7 +201,7 @@ public class SimpleObjectPool : MonoBehaviour {
     /// </summary>
     public void clearPool() {
         // remove children
-        foreach (Transform child in transform) {
+        foreach (Transform child in transform.Cast<Transform>().ToArray()) {
             child.SetParent(null, false);
             Destroy(child.gameObject);
         }

@@ -52,14 +52,18 @@ public class SpineController : MonoBehaviour, IPointerClickHandler
         if (trackEntry.animation.name == m_startingAnimation)
         {
             skeletonGraphic.AnimationState.ClearTrack(0);
-            if (m_endingAnimation != null)
+            if (!string.IsNullOrEmpty(m_endingAnimation))
                 //0.番号 1.动画名称 2.是否循环 3.延后时间
                 skeletonGraphic.AnimationState.AddAnimation(0, m_endingAnimation, true, 0);
             // With no CompleteAction set, the character can be clicked again once the opening
-            // ends.
+            // ends; otherwise the action is told and decides.
             if(CompleteAction == null)
             {
                 ClickFlag = false;
+            }
+            else
+            {
+                CompleteAction();
             }
         }
     }

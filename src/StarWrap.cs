@@ -13,6 +13,7 @@ public class StarWrap : MonoBehaviour
     {
         // Re-enabled on each Init because a completed chapter hides it.
         starText.enabled = true;
+        FinishedIMG.SetActive(false);
         allStars = SingletonTemplate<SectionManager>.Instance.ownStars;
         starWrap.maxValue = SingletonTemplate<SectionManager>.Instance.SectionIndex[id].maxStar;
         if (allStars == 0){

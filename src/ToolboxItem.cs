@@ -441,6 +441,8 @@ public class ToolboxItem : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
             // ending it is skipped.
             if (tempBlock == null) return;
         }
+        // A code-panel block whose begin-drag returned early has no temp block either.
+        else if (tempBlock == null) return;
 
         m_fingerID = -1;
         BlockDraggingData.isDragging = false;

@@ -209,8 +209,8 @@ public class ToolboxPanel : MonoBehaviour
         {
             Image tempImage=item.transform.GetComponent<Image>();
             Color tempColor=new Color(1,1,1,0.5f);
+            DraggingColor.color = tempImage.color;
             tempImage.color = tempColor;
-            DraggingColor.color = tempColor;
             item.blockIcon.GetComponent<Image>().color=new Color(1,1,1,0);
         }
     }

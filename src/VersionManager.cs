@@ -217,6 +217,7 @@ public class VersionManager : SingletonTemplate<VersionManager>
             fs.Close();
             OnComplete();
         }
+        www.Dispose();
     }
 
     /// <summary>

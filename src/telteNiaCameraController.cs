@@ -47,7 +47,7 @@ public class telteNiaCameraController : MonoBehaviour
 
     void Update()
     {
-        TouchControl();
+        if (Input.touchCount > 0) TouchControl(); else MouseControl();
     }
 
     void TouchControl()

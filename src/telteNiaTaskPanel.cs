@@ -82,11 +82,12 @@ public class telteNiaTaskPanel : MonoBehaviour
             taskTexts[i].color = colors[0];
             taskTexts[i].transform.parent.gameObject.SetActive(false);
         }
-        // A null TaskTitle tells other code that the level has no tasks. m_curMrArr is not reset
-        // here, so it may still hold the previous level's rules.
+        // A null TaskTitle tells other code that the level has no tasks, and a null m_curMrArr
+        // that there are no rules to check.
         if(m_curtasks == null || m_curtasks.Length == 0)
         {
             TaskTitle = null;
+            m_curMrArr = null;
             return;
         }
         
@@ -95,6 +96,9 @@ public class telteNiaTaskPanel : MonoBehaviour
         // entries stay null and CheckMissionComplete will fail when it reaches them.
         TaskTitle = new string[m_curtasks.Length];
         m_curMrArr = new missionRule[m_curtasks.Length];
+        // A level with tasks can be folded open again after one without.
+        m_toggleFlag = false;
+        arrowImage.enabled = true;
 
         for(int i = 0; i < taskTexts.Length; i++)
         {

@@ -12,7 +12,7 @@ namespace telteNia
 
         /// <summary>
         /// JsonUtility cannot read a top-level array, so the text is wrapped in an object with an
-        /// "array" field. arrayToJson writes that same wrapped form.
+        /// "array" field. arrayToJson writes the bare array, which reads back here.
         /// </summary>
         public static T[] getJsonArray<T>(string json)
         {
@@ -25,7 +25,8 @@ namespace telteNia
         {
             Wrapper<T> wrapper = new Wrapper<T>();
             wrapper.array = array;
-            return JsonUtility.ToJson(wrapper);
+            string json = JsonUtility.ToJson(wrapper);
+            return json.Substring(json.IndexOf(':') + 1, json.LastIndexOf('}') - json.IndexOf(':') - 1);
         }
     }
 

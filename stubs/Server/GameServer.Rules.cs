@@ -170,7 +170,8 @@ namespace Server
                 ["id"] = user.Id,
                 ["nicknameCN"] = user.NicknameCN,
                 ["nicknameEN"] = user.NicknameEN,
-                ["phoneNumber"] = user.Phone,
+                // A user with no bound phone has none to give.
+                ["phoneNumber"] = user.Phone == "" ? null : user.Phone,
                 ["avatar"] = user.Avatar,
                 // The game reads the owned avatars as strings and the owned skins as numbers.
                 ["avatars"] = new JsonArray(user.Avatars.Select(a => (JsonNode)a.ToString()).ToArray()),

@@ -474,12 +474,33 @@ public class EditorTests : GameTest
             RunUntil(() => s.builder.characters.Count == 1 && s.level.GetLevelName() == "3-1");
             Assert.Equal(4, s.builder.GetAllCells().Count);
             Assert.Equal("Event_Start", s.Cell(1, 1, 1).name);
+
+            // With no server to take it, the upload fails and says so.
+            LoadTexts(GameManager.Language.Chinese);
+            EngineSettings.ServerUrl = EngineSettings.ServerUrl.Replace(":" + Server.Port, ":" + global::Server.GameServer.FreePort());
+            s.editor.Save();
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<ToastView>().Any(t => t.content == "云端保存失败!"));
         }
         finally
         {
             Console.SetOut(console);
             EngineSettings.Quiet = true;
         }
+    }
+
+    // A level loaded by name can be erased before any palette item was picked.
+    [Fact]
+    public void EraseOnALoadedLevelBeforeAnyPick()
+    {
+        EditorScene s = OpenUserEditor();
+        s.level.filename.text = "1-3";
+        s.editor.Reload();
+        RunUntil(() => s.builder.characters.Count == 1);
+        Assert.NotNull(s.Cell(1, 0, 2));
+        s.Mode("DESTORY");
+        s.Drag(new Vector3(1, 0, 2));
+        Assert.Null(s.Cell(1, 0, 2));
+        Assert.Empty(EngineLoop.Errors);
     }
 
     // J17 test-play: Next refuses while no character stands on the map; with one it hands the

@@ -118,4 +118,25 @@ public class GuideTests : GameTest
         }
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // Buttons masked by any step of a guide are all freed when it ends.
+    [Fact]
+    public void ButtonsMaskedByEachStepAreFreedWhenTheGuideEnds()
+    {
+        PlayScene scene = Open("1-2");
+        RunUntil(() => scene.StartBtn.m_buttonArr[4].interactable && scene.Builder.characters.Count == 1);
+        Button home = scene.StartBtn.m_buttonArr[1], tips = scene.StartBtn.m_buttonArr[2];
+        scene.Guide.SetGuideConfig(new System.Collections.Generic.List<GuideConfig>
+        {
+            new GuideConfig("", "One", "", "", "", "", "", "", "", true, "", new[] { "HomeBtn" }),
+            new GuideConfig("", "Two", "", "", "", "", "", "", "", true, "", new[] { "TipsBtn" }),
+        });
+        Assert.Equal("One", Shown(scene));
+        Assert.False(home.interactable);
+        Background(scene).onClick.Invoke();
+        Assert.False(tips.interactable);
+        Background(scene).onClick.Invoke();
+        Assert.False(scene.Guide.gameObject.activeSelf);
+        Assert.True(home.interactable && tips.interactable);
+    }
 }

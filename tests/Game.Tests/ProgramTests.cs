@@ -32,7 +32,10 @@ public class ProgramTests : GameTest
         Input.SetTouches(new Touch(0, new Vector2(10, 10), TouchPhase.Began), new Touch(1, new Vector2(20, 20), TouchPhase.Began));
         PlayScene.Blocks(scene.Main)[0].OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null));
         Assert.False(BlockDraggingData.isDragging);
+        PlayScene.Blocks(scene.Main)[0].OnEndDrag(new UnityEngine.EventSystems.PointerEventData(null));
         Input.SetTouches();
+        EngineLoop.Frames(2);
+        Assert.Equal(2, PlayScene.Blocks(scene.Main).Count);
 
         EngineLoop.Run(() => scene.StartBtn.StartBtnClick());
         scene.Drag(PlayScene.Blocks(scene.Main)[0], new Vector2(50, 50), null);

@@ -138,6 +138,8 @@ public class RunTests : GameTest
             Assert.Equal(1, GameController.gameSpeed);
             Assert.Equal("speed1", speed.transform.Find("Image").GetComponent<Image>().sprite.name);
             Assert.Equal(1, Character(scene).animator.animator.speed);
+            // The character destroyed by the reset no longer follows the speed button.
+            Assert.Equal(2, old.animator.animator.speed);
             Assert.Empty(EngineLoop.Errors);
         }
         finally

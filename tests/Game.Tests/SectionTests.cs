@@ -287,6 +287,9 @@ public class SectionTests : GameTest
         sections.UpdataLevelStatus("1-3", new[] { 1, 2, 3 });
         Assert.Equal(new[] { 3, 3, 3 }, States(sections, "1-1", "1-2", "1-3"));
         Assert.Equal(9, sections.SectionIndex[1].ownStar);
+        // Replaying an earlier level keeps the done levels after it done.
+        sections.UpdataLevelStatus("1-1", new[] { 1, 2, 3 });
+        Assert.Equal(new[] { 3, 3, 3 }, States(sections, "1-1", "1-2", "1-3"));
 
         GameObject wrap = new GameObject("StarWrap");
         StarWrap stars = wrap.AddComponent<StarWrap>();
@@ -299,6 +302,8 @@ public class SectionTests : GameTest
         stars.Init(1);
         Assert.False(stars.starText.enabled);
         Assert.True(stars.FinishedIMG.activeSelf);
+        stars.Init(2);
+        Assert.False(stars.FinishedIMG.activeSelf);
     }
 
     // "Next" on the result scene: mid-chapter the next level opens and is returned; at a
@@ -312,6 +317,10 @@ public class SectionTests : GameTest
         sections.UnLockNextLevel("1-1");
         Assert.Equal("1-2", sections.GetNextLevel("1-1"));
         Assert.Equal(2, sections.MapIndex["1-2"].state);
+        // A level already done stays done when the one before it is won again.
+        sections.MapIndex["1-2"].state = 3;
+        sections.UnLockNextLevel("1-1");
+        Assert.Equal(3, sections.MapIndex["1-2"].state);
 
         sections.UnLockNextLevel("1-3");
         Assert.Equal("", sections.GetNextLevel("1-3"));

@@ -41,9 +41,9 @@ public class TouchTests : GameTest
         Assert.Equal(yaw, t.localEulerAngles.y, 2);
     }
 
-    // J24: in the play scene one finger orbits and two fingers pinch and pan; each stays within its
-    // limits while held and eases back inside its release range when the fingers lift. A touch that
-    // starts on the UI moves nothing.
+    // J24: in the play scene one finger (or the left mouse button) orbits and two fingers pinch and
+    // pan (or the wheel zooms); each stays within its limits while held and eases back inside its
+    // release range when the fingers lift. A touch that starts on the UI moves nothing.
     [Fact]
     public void PlayCameraOrbitsPinchesAndPansWithinItsLimits()
     {
@@ -77,23 +77,33 @@ public class TouchTests : GameTest
         Assert.Equal(0.5f, body.m_ScreenX);
         AssertAngles(25, 6, camera.transform);
 
+        // On a desktop the left mouse button orbits and the wheel zooms.
+        Input.SetMouseButton(0, true);
+        Input.SetAxis("Mouse X", 1);
+        Input.SetAxis("Mouse ScrollWheel", -0.5f);
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Frames(20);
+        AssertAngles(25, 9, camera.transform);
+        Assert.Equal(10f, body.m_CameraDistance);
+
         EventSystem.SetPointerOverGameObject(0, true);
         Play(T(0, 400, 300, TouchPhase.Began));
         Play(T(0, 450, 300, TouchPhase.Moved, 50, 0));
         Play(T(0, 450, 300, TouchPhase.Ended));
         EngineLoop.Frames(20);
-        AssertAngles(25, 6, camera.transform);
+        AssertAngles(25, 9, camera.transform);
         Assert.Empty(EngineLoop.Errors);
     }
 
     // The map editor's camera ignores one finger; two fingers orbit by their midpoint and pinch,
     // and on release the pitch eases into [minY+25, maxY-10] (a pitch left below the horizon,
     // 350 as an euler angle, counts as -10 and comes up to 40) and the distance into
-    // [minZoom+10, maxZoom-10].
+    // [minZoom+1, maxZoom-1].
     [Fact]
     public void EditorCameraTurnsAndZoomsWithTwoFingersOnly()
     {
-        var camera = NewVirtualCamera<EditorCameraController>(45, c => c.maxZoom = 40);
+        var camera = NewVirtualCamera<EditorCameraController>(45);
         CinemachineFramingTransposer body = Body(camera);
         Play(T(0, 300, 300, TouchPhase.Began));
         Play(T(0, 400, 300, TouchPhase.Moved, 100, 0));
@@ -109,15 +119,15 @@ public class TouchTests : GameTest
         Play(T(0, 210, 310, TouchPhase.Ended), T(1, 610, 310, TouchPhase.Ended));
         EngineLoop.Frames(20);
         AssertAngles(40, 6, camera.transform);
-        Assert.Equal(14f, body.m_CameraDistance);
+        Assert.Equal(5f, body.m_CameraDistance);
 
         camera.transform.localEulerAngles = new Vector3(-10, 0, 0);
-        body.m_CameraDistance = 35;
+        body.m_CameraDistance = 20;
         Play(T(0, 300, 300, TouchPhase.Began), T(1, 500, 300, TouchPhase.Began));
         Play(T(0, 300, 300, TouchPhase.Ended), T(1, 500, 300, TouchPhase.Ended));
         EngineLoop.Frames(20);
         AssertAngles(40, 0, camera.transform);
-        Assert.Equal(30f, body.m_CameraDistance);
+        Assert.Equal(19f, body.m_CameraDistance);
     }
 
     // The model viewer's camera orbits its anchor with one finger, the pitch held in

@@ -239,6 +239,11 @@ public class WelcomeTests : GameTest
         EngineLoop.Frames(30);
         Assert.True(update != null);
         Assert.True(welcome.m_sprites[0].gameObject.activeSelf);
+        // A caller that asks to be told when the opening animation ends is told.
+        bool told = false;
+        welcome.m_sprites[0].CompleteAction = () => told = true;
+        welcome.m_sprites[0].OnPointerClick(null);
+        RunUntil(() => told);
         Assert.Empty(EngineLoop.Errors);
     }
 
