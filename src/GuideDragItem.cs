@@ -61,11 +61,7 @@ public class GuideDragItem : GuideBaseItem
         // The tween is built once per show and reused with DORestart; it starts from the hand's
         // position when it is built, so a loop left from an earlier step is dropped first.
         m_t?.Kill();
-        m_t = null;
-        if (m_t == null)
-        {
-            m_t = rectTransform.DOLocalMoveX(DragHand.localPosition.x + 150, 1).SetEase(Ease.InOutQuart).SetAutoKill(false).OnComplete(AnimationComplete);
-        }
+        m_t = rectTransform.DOLocalMoveX(DragHand.localPosition.x + 150, 1).SetEase(Ease.InOutQuart).SetAutoKill(false).OnComplete(AnimationComplete);
     }
 
 

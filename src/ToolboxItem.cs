@@ -435,14 +435,9 @@ public class ToolboxItem : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     public void OnEndDrag(PointerEventData eventData)
     {
         if (!start_btn.IsCanDrag) return;
-        if (InteractiveType == 1)
-        {
-            // A toolbox item whose drag never started through pointer exit has no temp block, and
-            // ending it is skipped.
-            if (tempBlock == null) return;
-        }
-        // A code-panel block whose begin-drag returned early has no temp block either.
-        else if (tempBlock == null) return;
+        // A drag that never started (a toolbox item with no pointer exit, or a code-panel block
+        // whose begin-drag returned early) has no temp block, and ending it is skipped.
+        if (tempBlock == null) return;
 
         m_fingerID = -1;
         BlockDraggingData.isDragging = false;
