@@ -1,5 +1,5 @@
 // Stand-in for the game's own server, which can't be had here: a plain HTTP server on loopback that
-// answers the calls the game's code makes (see /work/shared/SERVER.md), computing each answer from
+// answers the calls the game's code makes, computing each answer from
 // the request and its in-memory state (users, tokens, captchas, uploaded files). Its rules (start
 // balance, coins per task, prize draws...) are the stand-in's own, kept simple. Usable in-process:
 //     using (GameServer server = GameServer.Start(0)) { ... server.Url ... }

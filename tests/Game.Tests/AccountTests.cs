@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J5 bind phone, J6 profile/avatar/logout, J7 settings and language, J8 lobby; AudioManager's
+/// Bind phone, profile/avatar/logout, settings and language, lobby; AudioManager's
 /// switches and the music per scene.
 /// </summary>
 public class AccountTests : GameTest
@@ -251,9 +251,9 @@ public class AccountTests : GameTest
         return AudioManager.Instance.GetComponent<AudioSource>();
     }
 
-    // ---------------------------------------------------------------- the jobs
+    // ---------------------------------------------------------------- the screens
 
-    // J5: the profile of an unbound guest opens the binding form; bad fields are refused with their
+    // The profile of an unbound guest opens the binding form; bad fields are refused with their
     // hints; the captcha shows the password row and cools the button down 60 s; binding succeeds.
     [Fact]
     public void GuestBindsPhoneFromProfile()
@@ -305,7 +305,7 @@ public class AccountTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J6: the profile shows UID, name and avatar; a locked avatar is refused, an unlocked one is
+    // The profile shows UID, name and avatar; a locked avatar is refused, an unlocked one is
     // used and the lobby button follows; logout clears the saved user and opens "welcome".
     [Fact]
     public void ProfilePicksAvatarAndLogsOut()
@@ -353,7 +353,7 @@ public class AccountTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J7: the lobby's settings switch music and sound (saved and applied), pick English (saved,
+    // The lobby's settings switch music and sound (saved and applied), pick English (saved,
     // dialog closed) and log out to the welcome screen, which reads the language back and opens
     // the login view.
     [Fact]
@@ -404,7 +404,7 @@ public class AccountTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J8: the lobby shows the current character (BCM of three) with its skin; its buttons open the
+    // The lobby shows the current character (BCM of three) with its skin; its buttons open the
     // settings dialog and the scenes newShop, handbook, chest and home.
     [Fact]
     public void LobbyShowsCharacterAndOpensScenes()

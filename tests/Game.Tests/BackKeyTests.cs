@@ -33,7 +33,7 @@ public class BackKeyTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == name, 300);
     }
 
-    // J22: in the lobby the back key first closes the open pop-ups, the one on top first, then
+    // In the lobby the back key first closes the open pop-ups, the one on top first, then
     // asks before leaving, and on the confirmation loads its scene.
     [Fact]
     public void BackKeyClosesThePopupThenConfirmsLeavingTheLobby()

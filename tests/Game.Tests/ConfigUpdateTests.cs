@@ -6,7 +6,7 @@ using Xunit;
 
 public class ConfigUpdateTests : GameTest
 {
-    // J23: the server's file list is compared with the persistent version.json; only the files that
+    // The server's file list is compared with the persistent version.json; only the files that
     // are new or whose MD5 changed are downloaded, then version.json lists the local files. A name
     // leading out of the persistent folder is refused with a notice and stops the queue.
     [Fact]
@@ -47,7 +47,7 @@ public class ConfigUpdateTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J23 on a first run (no version.json yet): every file of the server's list is downloaded.
+    // On a first run (no version.json yet): every file of the server's list is downloaded.
     [Fact]
     public void FirstRunDownloadsEveryListedFile()
     {

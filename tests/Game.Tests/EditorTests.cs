@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J17: the map editor (scene "mapEditor"), played through the pointer and its buttons.</summary>
+/// <summary>The map editor (scene "mapEditor"), played through the pointer and its buttons.</summary>
 public class EditorTests : GameTest
 {
     /// <summary>The objects of the "mapEditor" scene that the tests touch.</summary>
@@ -219,7 +219,7 @@ public class EditorTests : GameTest
         return OpenEditor(new EditorRequireModel { type = EditorRequireModel.EditorForWho.User });
     }
 
-    // J17 build: the palette comes from the four config files with its counts; blocks are dragged
+    // Build: the palette comes from the four config files with its counts; blocks are dragged
     // out as a rectangle, an event and the character go on top of blocks, the sky is swapped; each
     // change is one undo record. A second Start on the same cell is refused.
     [Fact]
@@ -386,7 +386,7 @@ public class EditorTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J17 save and load (User): Save writes Levels/<name>.json into the data folder; Reload by
+    // Save and load (User): Save writes Levels/<name>.json into the data folder; Reload by
     // name rebuilds it with its name, usable blocks and a fresh history. An empty name and an
     // unknown level show their alerts.
     [Fact]
@@ -447,7 +447,7 @@ public class EditorTests : GameTest
         }
     }
 
-    // J17 save and load (Official): Save uploads the level through UploadManager to the server
+    // Save and load (Official): Save uploads the level through UploadManager to the server
     // stand-in's storage; Reload by the address the upload reports rebuilds it.
     [Fact]
     public void OfficialLevelUploadedAndLoadedByUrl()
@@ -503,8 +503,8 @@ public class EditorTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J17 test-play: Next refuses while no character stands on the map; with one it hands the
-    // level to "telteNia" in the Test state (the play side is J14's).
+    // Test-play: Next refuses while no character stands on the map; with one it hands the
+    // level to "telteNia" in the Test state (the play side is in ResultTests).
     [Fact]
     public void NextOpensPlaySceneWithTheLevel()
     {

@@ -79,7 +79,7 @@ public class HandbookTests : GameTest
         return book;
     }
 
-    // J21: the handbook opens on chapter 1 in the chosen language; page dots and chapter buttons
+    // The handbook opens on chapter 1 in the chosen language; page dots and chapter buttons
     // switch the text, pictures and model, and each chapter keeps its last page.
     [Fact]
     public void ChaptersAndPagesShowTheirTextsPicturesAndModel()

@@ -5,7 +5,7 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    // J10: the play scene opens the level handed on by GameSceneManager: world from
+    // The play scene opens the level handed on by GameSceneManager: world from
     // Levels/2-2.json, character on its start, toolbox from canUseBlocks, repeat/if options, tasks.
     // A level that does not exist shows its alert.
     [Fact]

@@ -44,7 +44,7 @@ public class PayTests : StoreTest
 
     static PayItem[] Items(PayViewController pay) => pay.contentView.GetComponentsInChildren<PayItem>();
 
-    // J19: coin packs are bought with diamonds (purchase/{id}); one that costs more diamonds than
+    // Coin packs are bought with diamonds (purchase/{id}); one that costs more diamonds than
     // owned offers the diamond tab instead.
     [Fact]
     public void CoinPacksBoughtWithDiamonds()
@@ -160,7 +160,7 @@ public class PayTests : StoreTest
         return chest;
     }
 
-    // J20: the prices of 111/112 are shown; a diamond draw without diamonds is refused; two coin
+    // The prices of 111/112 are shown; a diamond draw without diamonds is refused; two coin
     // draws play, post gashapon, charge 100 each and show their prizes, coins credited and chips
     // added, as the server has it.
     [Fact]

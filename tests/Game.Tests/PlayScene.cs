@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The play scene "telteNia" as the engine would hold it, for the jobs' tests: signs in as a guest
+/// The play scene "telteNia" as the engine would hold it, for the game's tests: signs in as a guest
 /// (managers and texts loaded), hands the level to the scene through GameSceneManager as the game
 /// does, creates the scene's objects with their inspector fields, and runs frames until
 /// GameConfig.LoadComplete. The UI camera maps screen pixels 1:1 onto world x/y, and the

@@ -10,7 +10,7 @@ public class ProgramTests : GameTest
         return scene.BlockUsed.GetComponentInChildren<Text>().text;
     }
 
-    // J11: blocks tapped in the toolbox go to the selected panel, a dragged one is inserted where
+    // Blocks tapped in the toolbox go to the selected panel, a dragged one is inserted where
     // it is dropped, and one dropped outside every panel is deleted; the counter follows. A second
     // finger, or a running program, stops a drag.
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Running a program (J12), reset and speed (J13), and the rules of the run.</summary>
+/// <summary>Running a program, reset and speed, and the rules of the run.</summary>
 public class RunTests : GameTest
 {
     static BoxCharacter Character(PlayScene scene)

@@ -172,7 +172,7 @@ public class SectionTests : GameTest
         return toast == null ? null : toast.content;
     }
 
-    // J9: the carousel shows each chapter with its stars, centred on the current chapter; tapping
+    // The carousel shows each chapter with its stars, centred on the current chapter; tapping
     // the off-centre card centres it, tapping the centred card opens its map.
     [Fact]
     public void HomeShowsChaptersAndOpensTheTappedOne()
@@ -207,7 +207,7 @@ public class SectionTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J9: with too few stars the next chapter's card stays locked, says how many stars are
+    // With too few stars the next chapter's card stays locked, says how many stars are
     // missing and ignores taps; the shop button opens the shop.
     [Fact]
     public void LockedChapterShowsStarsNeededAndShopOpens()

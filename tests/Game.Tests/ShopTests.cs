@@ -223,7 +223,7 @@ public class ShopTests : StoreTest
 
     static void Stars(string token) => Post("/api/teltenia/level", "{\"levelId\":\"1-1\",\"tasks\":[1,2,3]}");
 
-    // J18: the shop lists LDH's skins with their states; a coin skin is bought (skins/buy) and worn
+    // The shop lists LDH's skins with their states; a coin skin is bought (skins/buy) and worn
     // (skins/use), the old one is worn again from the purchased button, and a diamond skin that
     // costs more than the balance offers the pay scene.
     [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-    // J1: the first scene's object holds `main`; it defaults the audio switches, keeps the tagged
+    // The first scene's object holds `main`; it defaults the audio switches, keeps the tagged
     // objects and opens "welcome".
     [Fact]
     public void MainOpensWelcomeKeepingTaggedObjects()

@@ -41,7 +41,7 @@ public class TouchTests : GameTest
         Assert.Equal(yaw, t.localEulerAngles.y, 2);
     }
 
-    // J24: in the play scene one finger (or the left mouse button) orbits and two fingers pinch and
+    // In the play scene one finger (or the left mouse button) orbits and two fingers pinch and
     // pan (or the wheel zooms); each stays within its limits while held and eases back inside its
     // release range when the fingers lift. A touch that starts on the UI moves nothing.
     [Fact]

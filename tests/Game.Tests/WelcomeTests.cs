@@ -107,7 +107,7 @@ public class WelcomeTests : GameTest
         return SceneManager.GetActiveScene().name == name;
     }
 
-    // J2: the saved language picks the texts and the character, the version check against the
+    // The saved language picks the texts and the character, the version check against the
     // server shows a notice that can be closed, the version label and the welcome-back toast with the
     // saved name are shown, the scene's music plays.
     [Fact]
@@ -143,7 +143,7 @@ public class WelcomeTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J3: with no saved user the guest button creates one; the profile loads and the lobby opens.
+    // With no saved user the guest button creates one; the profile loads and the lobby opens.
     [Fact]
     public void GuestSignsUpAndReachesLobby()
     {
@@ -166,7 +166,7 @@ public class WelcomeTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J4: the login view refuses a bad number and an empty password without a request; a wrong pair
+    // The login view refuses a bad number and an empty password without a request; a wrong pair
     // shows the server's message; the right pair signs in and opens the lobby.
     [Fact]
     public void PhoneLoginRefusesBadInputThenSignsIn()
@@ -207,7 +207,7 @@ public class WelcomeTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // J2, other branches: after a logout (scene object "true", texts already loaded) the login view
+    // The welcome scene, other branches: after a logout (scene object "true", texts already loaded) the login view
     // opens at once and the welcome-back toast is held back; a version below the server's minimum
     // gets a dialog that can't be closed.
     [Fact]
