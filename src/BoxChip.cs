@@ -37,7 +37,7 @@ public class BoxChip : MonoBehaviour
         Transform modelTran = transform.Find("魔方/headusOBJexport");
         if (modelTran != null)
         {
-           ((MeshRenderer)modelTran.GetComponent<MeshRenderer>()).enabled = active;
+           modelTran.GetComponent<MeshRenderer>().enabled = active;
         }
     }
 

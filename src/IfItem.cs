@@ -68,7 +68,7 @@ public class IfItem : ToolboxItem
         btnSelect = btnSelect ?? FindObjectOfType<BtnSelect>();
         if (!btnSelect)
         {
-            btnSelect = Instantiate(btnSelectPrefab) as BtnSelect;
+            btnSelect = Instantiate(btnSelectPrefab);
             btnSelect.transform.SetParent(WorkspaceManager.Instance.BlocklyRootCanvasTrans, false);
         }
         btnSelect.parentBlock = this;

@@ -50,7 +50,7 @@ public class LanguageManager : SingletonTemplate<LanguageManager>
     {
         // Column 0 holds the text_CH entry and column 1 the text_EN entry. An unknown id throws
         // KeyNotFoundException.
-        return this.dict[id][(int)SingletonTemplate<GameManager>.Instance.LanguageIndex];
+        return this.dict[id][SingletonTemplate<GameManager>.Instance.LanguageIndex];
     }
 
     public static string SetLocalizationString(string chinese, string english)

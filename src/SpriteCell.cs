@@ -102,7 +102,7 @@ public class SpriteCell : MonoBehaviour {
 
     public void AddItem(SkinModel mod){
         // The template is cloned, so the prefab item itself is never placed in the grid.
-        GameObject item_copy = Instantiate(item) as GameObject;
+        GameObject item_copy = Instantiate(item);
         SkinCell sCell = item_copy.GetComponent<SkinCell>();
         if (nShopScene.is_debug == false)
         {

@@ -355,14 +355,12 @@ public class ToolboxItem : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     public virtual GameObject CreateDragEnterObj ()
     {
-        GameObject tempObj = toolboxPanel.blockObjectPool.GetObject(string.Empty);
-        return tempObj;
+        return toolboxPanel.blockObjectPool.GetObject(string.Empty);
     }
 
     public virtual GameObject CreateDragExitObj()
     {
-        GameObject tempObj = codePanel.blockObjectPool.GetObject(string.Empty);
-        return tempObj;
+        return codePanel.blockObjectPool.GetObject(string.Empty);
     }
 
     private void HandleDragMove()

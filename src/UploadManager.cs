@@ -32,7 +32,7 @@ public class UploadManager : MonoBehaviour
 
                 // Throws on a reply missing bucket_url or an empty data array; no failure callback
                 // is reached in that case.
-                success.Invoke(((JsonData)data["bucket_url"]).ToString(), ((JsonData)((JsonData)data["data"])[0])["token"].ToString(), ((JsonData)((JsonData)data["data"])[0])["filename"].ToString());
+                success.Invoke(data["bucket_url"].ToString(), data["data"][0]["token"].ToString(), data["data"][0]["filename"].ToString());
             },
             (string error, string message) =>
             {

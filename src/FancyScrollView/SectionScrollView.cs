@@ -78,7 +78,7 @@ namespace FancyScrollView
                 // updates the label.
                 _context.OnSelectedIndexChanged = HandleSelectedIndexChanged;
                 // currentSection holds a 1-based chapter number; chapter 3 becomes index 2.
-                _context.SelectedIndex = (int)(SingletonTemplate<GameManager>.Instance.currentSection)-1;
+                _context.SelectedIndex = SingletonTemplate<GameManager>.Instance.currentSection-1;
                 scrollView.UpdateData(cellData, _context);
                 scrollView.UpdateSelection(_context.SelectedIndex);
                 for (int i = 0; i < sData.Count; i++)
