@@ -37,7 +37,7 @@ public class AvatarSelectViewController : MonoBehaviour
             {
                 // Status 1 is Selected; the cell the server marks as in use becomes the starting
                 // choice.
-                if (pair.Value.avatarStatus == 1)
+                if (pair.Value.avatarStatus == (int)AvatarItem.AvatarItemStatus.Selected)
                 {
                     CurrentHeadItemModel = pair.Value;
                     LastSelectedAvatarId = pair.Key;

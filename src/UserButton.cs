@@ -32,7 +32,7 @@ public class UserButton : MonoBehaviour
         // dictionary.
         foreach (var item in AvatarManager.Instance.avatarDict)
         {
-            if (item.Value.avatarStatus == 1)
+            if (item.Value.avatarStatus == (int)AvatarItem.AvatarItemStatus.Selected)
             {
                 userHeadImg.sprite = ImageManager.Instance.AvatarSpriteDict[item.Key];
             }

@@ -45,7 +45,7 @@ public class UserInfoView : MonoBehaviour
     {
         foreach (var item in AvatarManager.Instance.avatarDict)
         {
-            if (item.Value.avatarStatus == 1)
+            if (item.Value.avatarStatus == (int)AvatarItem.AvatarItemStatus.Selected)
             {
                 userHead.sprite = ImageManager.Instance.AvatarSpriteDict[item.Key];
             }
