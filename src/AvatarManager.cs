@@ -18,8 +18,8 @@ public class AvatarManager : SingletonTemplate<AvatarManager> {
 		yield return StartCoroutine (Helper.LoadFile("Config/avatar.json",(string json)=>{
 			avatarItems = JsonHelper.getJsonArray<AvatarItemModel>(json);
 			InitData(avatarItems);
-			string[] ss = JsonHelper.getJsonArray<string> (avatars.ToJson ());
-			UpdateLocalData(avatar.ToString(),ss);
+			string[] avatarIds = JsonHelper.getJsonArray<string> (avatars.ToJson ());
+			UpdateLocalData(avatar.ToString(),avatarIds);
 		}));
 	}
 
@@ -40,8 +40,8 @@ public class AvatarManager : SingletonTemplate<AvatarManager> {
 		if(selectedAvatars==null || string.IsNullOrEmpty(selectedAvatars)){
 			avatarDict[21001].avatarStatus = 1;
 		}else{
-			int img = int.Parse(selectedAvatars);
-			avatarDict[img].avatarStatus = 1;
+			int avatarId = int.Parse(selectedAvatars);
+			avatarDict[avatarId].avatarStatus = 1;
 		}
 		if (avatars == null || avatars.Length <= 0) {
 			return;
@@ -50,10 +50,10 @@ public class AvatarManager : SingletonTemplate<AvatarManager> {
 		foreach (var item in avatars) {
 			// Owned ids not in the catalogue throw and are skipped; the selected avatar stays at 1
 			// and is never lowered to 2.
-			int img = int.Parse(item);
+			int avatarId = int.Parse(item);
 			try { 
-				if (avatarDict [img].avatarStatus != 1) {
-					avatarDict [img].avatarStatus = 2;
+				if (avatarDict [avatarId].avatarStatus != 1) {
+					avatarDict [avatarId].avatarStatus = 2;
 				}
 			} catch {
 				

@@ -115,8 +115,8 @@ public class BindingViewController : MonoBehaviour {
         Regex r = new Regex(strRegex);
         // Letters and digits only, 6 to 20 long. The match is always computed but only enforced
         // when no password exists.
-        bool isSpecial = r.IsMatch(passwordInputField.text);
-        if (!isHasPassWord && !isSpecial)
+        bool isAlphanumeric = r.IsMatch(passwordInputField.text);
+        if (!isHasPassWord && !isAlphanumeric)
         {
             AlertViewManager.ShowToast(LanguageManager.Instance.Get(129));
             return false;
@@ -317,9 +317,9 @@ public class BindingViewController : MonoBehaviour {
         }
     }
 
-    public bool IsHasPassWord(string hasPassWord)
+    public bool IsHasPassWord(string replyJson)
     {
-        JsonData jsonData = JsonMapper.ToObject(hasPassWord);
+        JsonData jsonData = JsonMapper.ToObject(replyJson);
         // Only the JSON literal true counts. false, null or the string "true" all mean no
         // password.
         if (jsonData["hasPassword"].ToJson() == "true")

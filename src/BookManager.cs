@@ -125,12 +125,12 @@ public class BookManager : MonoBehaviour
         AudioController.BlockClick();
         ButtonNoteText[_index].color = NoteColor[1];
 
-        int pageIndex = HandBookData[_index].HandBookModel.Length;
+        int pageCount = HandBookData[_index].HandBookModel.Length;
         for (int i = 0; i < PageImageArr.Length; i++)
         {
             // Page dots appear only when a chapter has two or more pages; a single page shows
             // none.
-            if(i < pageIndex && pageIndex > 1)
+            if(i < pageCount && pageCount > 1)
             {
                 PageImageArr[i].gameObject.SetActive(true);
                 PageImageArr[i].overrideSprite = ButtonSprite[2];

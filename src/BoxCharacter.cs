@@ -251,7 +251,7 @@ public class BoxCharacter : MonoBehaviour
             if ((middleCell != null && middleCell.canThrough || middleCell == null) && (downCell != null && downCell.canThrough || downCell == null))
             {
                 //向下寻边
-                int temp2 = 0;
+                int emptyRows = 0;
                 // Scans downward from one below the current height to y=0. It stops at a solid
                 // non-walkable cell by jumping in place, or lands one above the first walkable
                 // cell.
@@ -271,11 +271,11 @@ public class BoxCharacter : MonoBehaviour
                         jumpPower *= Mathf.Round(Mathf.Abs(transform.localPosition.y - i));
                         break;
                     }
-                    temp2++;
+                    emptyRows++;
                 }
                 // Every row was empty down to 0, so there is no floor and the character jumps in
                 // place.
-                if (temp2 == (int)transform.localPosition.y)
+                if (emptyRows == (int)transform.localPosition.y)
                 {
                     next = transform.localPosition;
                 }

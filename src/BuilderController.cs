@@ -308,15 +308,15 @@ public class BuilderController : MonoBehaviour
 					eventTransfers[num - 1] = pos;
                     // Example: num 3 writes index 2 and checks index 3 (number 4), while num 4
                     // checks index 2.
-                    var otherType = num % 2 == 0 ? -1 : 1;
+                    var partnerOffset = num % 2 == 0 ? -1 : 1;
 
                     try
                     {
                         // Both ends are linked only when the partner slot is set. A missing
                         // partner model throws here and is only logged.
-                        if (eventTransfers[num - 1 + otherType] != new Vector3(-1, -1, -1))
+                        if (eventTransfers[num - 1 + partnerOffset] != new Vector3(-1, -1, -1))
                         {
-                            var otherModel = GetMapModel(eventTransfers[num - 1 + otherType]);
+                            var otherModel = GetMapModel(eventTransfers[num - 1 + partnerOffset]);
                             temp2.relation = otherModel.position;
                             otherModel.relation = temp2.position;
                         }

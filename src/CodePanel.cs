@@ -59,10 +59,10 @@ public class CodePanel : MonoBehaviour
 
         RefreshDisplay();
 
-        var start_btn = transform.GetComponent<Button>();
-        if (start_btn != null)
+        var panelButton = transform.GetComponent<Button>();
+        if (panelButton != null)
         {
-            start_btn.onClick.AddListener(HandleClick);
+            panelButton.onClick.AddListener(HandleClick);
         }
     }
 
@@ -420,33 +420,33 @@ public class CodePanel : MonoBehaviour
             if (isRepeat)
             {
                 string blockUID = toRemove.GetComponent<RepeatItem>().item.blockPoolID;
-                bool bRemove = true;
+                bool isInBlockList = true;
                 if (shouldClearBlockPanel)
                 {
                     // When clearing, a repeat block that is no longer in blockList is passed to
                     // the pool with the flag set, and its inner panels are first dropped from the
                     // start button's target list.
-                    bRemove = blockList.Find(delegate (BlocklyItem item) { return item.blockPoolID == toRemove.GetComponent<RepeatItem>().item.blockPoolID; }) != null;
-                    if (!bRemove)
+                    isInBlockList = blockList.Find(delegate (BlocklyItem item) { return item.blockPoolID == toRemove.GetComponent<RepeatItem>().item.blockPoolID; }) != null;
+                    if (!isInBlockList)
                     {
                         removePanelInBlock(toRemove);
                     }
                 }
-                blockObjectPool.ReturnRepeatObject(toRemove, !bRemove, blockUID);
+                blockObjectPool.ReturnRepeatObject(toRemove, !isInBlockList, blockUID);
             }
             else if (isIf)
             {
                 var blockUID = toRemove.GetComponent<IfItem>().item.blockPoolID;
-                bool bRemove = true;
+                bool isInBlockList = true;
                 if (shouldClearBlockPanel)
                 {
-                    bRemove = blockList.Find(delegate (BlocklyItem item) { return item.blockPoolID == toRemove.GetComponent<IfItem>().item.blockPoolID; }) != null;
-                    if (!bRemove)
+                    isInBlockList = blockList.Find(delegate (BlocklyItem item) { return item.blockPoolID == toRemove.GetComponent<IfItem>().item.blockPoolID; }) != null;
+                    if (!isInBlockList)
                     {
                         removePanelInBlock(toRemove);
                     }
                 }
-                blockObjectPool.ReturnIfObject(toRemove, !bRemove, blockUID);
+                blockObjectPool.ReturnIfObject(toRemove, !isInBlockList, blockUID);
             }
             else
             {
@@ -504,17 +504,15 @@ public class CodePanel : MonoBehaviour
         Vector2 size = repeatItem.GetComponent<RectTransform>().sizeDelta;
         // Adds 70 to the container's height to make room for the inner panel attached next.
         repeatItem.GetComponent<RectTransform>().sizeDelta = new Vector2(size[0], size[1] + 70);
-        string blockname = workSpace.AddCodePanelToBlock(repeatItem.transform.Find("Panel"), false, _name);
-        return blockname;
+        return workSpace.AddCodePanelToBlock(repeatItem.transform.Find("Panel"), false, _name);
     }
 
-    private string setPanelInIf(GameObject IfItem, string _name = "")
+    private string setPanelInIf(GameObject ifItem, string _name = "")
     {
         Workspace workSpace = WorkspaceManager.Instance.GetComponent<Workspace>();
-        Vector2 size = IfItem.GetComponent<RectTransform>().sizeDelta;
-        IfItem.GetComponent<RectTransform>().sizeDelta = new Vector2(size[0], size[1] + 70);
-        string blockname = workSpace.AddCodePanelToBlock(IfItem.transform.Find("Panel"), true, _name);
-        return blockname;
+        Vector2 size = ifItem.GetComponent<RectTransform>().sizeDelta;
+        ifItem.GetComponent<RectTransform>().sizeDelta = new Vector2(size[0], size[1] + 70);
+        return workSpace.AddCodePanelToBlock(ifItem.transform.Find("Panel"), true, _name);
     }
 
     public void addBlockToTarget(BlocklyItem originBlock)
@@ -580,8 +578,7 @@ public class CodePanel : MonoBehaviour
         if (isInOldPanel)
         {
             DraggingColor.color = draggingItem.transform.GetComponent<Image>().color;
-            Color tempColor = new Color(1, 1, 1, 0.5f);
-            draggingItem.transform.GetComponent<Image>().color = tempColor;
+            draggingItem.transform.GetComponent<Image>().color = new Color(1, 1, 1, 0.5f);
             draggingItem.blockIcon.GetComponent<Image>().color = new Color(1, 1, 1, 0);
         }
         removeDraggingTagInBlock(draggingItem.gameObject);
@@ -766,9 +763,7 @@ public class CodePanel : MonoBehaviour
         {
             foreach (BlocklyItem item in blockList)
             {
-                string blockItemPoolID = item.blockPoolID;
-
-                if (blockItemPoolID == draggingItem.item.blockPoolID)
+                if (item.blockPoolID == draggingItem.item.blockPoolID)
                 {
                     targetIndex = blockList.IndexOf(item);
                     break;

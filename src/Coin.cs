@@ -23,10 +23,10 @@ public class Coin : MonoBehaviour
         value.text = CoinManager.Instance.CoinValue.ToString();
     }
 
-    public void BuySkin(int val)
+    public void BuySkin(int price)
     {
         // Shows the balance that PayCoin returns after paying.
-        value.text = CoinManager.Instance.PayCoin(val).ToString();
+        value.text = CoinManager.Instance.PayCoin(price).ToString();
     }
 
     public void ButtonOnClick()

@@ -13,7 +13,7 @@ public class DragSprite : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
     private float xMoveDistance;
     private float yMoveDistance;
 
-    private  int backValue;
+    private  int turnDirection;
 
     private Transform currentSprite;
 
@@ -85,25 +85,25 @@ public class DragSprite : MonoBehaviour, IPointerDownHandler,IPointerUpHandler
         {
             if (nowFingerPos.x - startFingerPos.x > 0)
             {
-                backValue = -1;
+                turnDirection = -1;
             }
             else
             {
-                backValue = 1;
+                turnDirection = 1;
             }
         }
           
 
         //人物左右旋转
-        if (backValue == -1)
+        if (turnDirection == -1)
         {
             // Turns at 300 degrees per second about world Y; at 60 fps that is about 5 degrees per
             // frame. Dragging right gives negative Y.
-            currentSprite.Rotate(new Vector3(0, backValue, 0) * Time.deltaTime * 300, Space.World);
+            currentSprite.Rotate(new Vector3(0, turnDirection, 0) * Time.deltaTime * 300, Space.World);
         }
-        else if (backValue == 1)
+        else if (turnDirection == 1)
         {
-            currentSprite.Rotate(new Vector3(0, backValue, 0) * Time.deltaTime * 300, Space.World);
+            currentSprite.Rotate(new Vector3(0, turnDirection, 0) * Time.deltaTime * 300, Space.World);
         }
 
     }

@@ -70,19 +70,19 @@ public class EditorUIController : MonoBehaviour
             }
             else
             {
-                GameObject old = null;
+                GameObject grid = null;
                 if (panelView.childCount == 0 || panelView.GetChild(panelView.childCount - 1).name.StartsWith("Line"))
                 {
-                    old = Helper.CreateGameObject(panelView.gameObject, editorUIGridPrefab);
-                    old.transform.localPosition = Vector3.zero;
+                    grid = Helper.CreateGameObject(panelView.gameObject, editorUIGridPrefab);
+                    grid.transform.localPosition = Vector3.zero;
                 }
                 else
                 {
-                    old = panelView.GetChild(panelView.childCount - 1).gameObject;
+                    grid = panelView.GetChild(panelView.childCount - 1).gameObject;
                 }
                 // Only the first transfer entry in a grid gets a button. Later consecutive
                 // transfer variants are skipped.
-                if (stuff.filename.StartsWith("Event_Transfer_") && old.transform.childCount > 0 && old.transform.GetChild(old.transform.childCount - 1).name.StartsWith("Event_Transfer_"))
+                if (stuff.filename.StartsWith("Event_Transfer_") && grid.transform.childCount > 0 && grid.transform.GetChild(grid.transform.childCount - 1).name.StartsWith("Event_Transfer_"))
                 {
                     continue;
                 }
@@ -95,7 +95,7 @@ public class EditorUIController : MonoBehaviour
                  {
                      editorController.OnToggleClick(item.toggle, item);
                  });
-                item.transform.SetParent(old.transform);
+                item.transform.SetParent(grid.transform);
                 item.transform.localScale = Vector3.one;
                 item.transform.localPosition = Vector3.zero;
                 // Throws if the sprite dictionary has no entry for this file name.

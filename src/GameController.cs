@@ -270,14 +270,14 @@ public class GameController : MonoBehaviour
              {
                      if (!string.IsNullOrEmpty(config.gameModel.blockyData))
                     {
-                        BuyTipsController _temp = null;
+                        BuyTipsController buyTipsController = null;
                         AlertView _alertView = AlertViewManagerExtension.SetContentView(AlertViewManager.ShowAlertView(null, true, "BlocklyRootCanvas"), BuyTipsPrefab, (GameObject obj) =>
                         {
-                            _temp = obj.GetComponent<BuyTipsController>();
+                            buyTipsController = obj.GetComponent<BuyTipsController>();
                         });
                             // Relies on SetContentView having already run the callback, because
-                            // _temp is only assigned there.
-                            _temp.m_alertView = _alertView; 
+                            // buyTipsController is only assigned there.
+                            buyTipsController.m_alertView = _alertView; 
                     }
                     else
                     {
@@ -456,7 +456,7 @@ public class GameController : MonoBehaviour
     }
 
 
-  private IEnumerator GoResult(string _json, JsonData _action, JsonData _blockly, JsonData _behavior, List<int>_id)
+  private IEnumerator GoResult(string _json, JsonData _action, JsonData _blockly, JsonData _behavior, List<int>_taskIds)
     {
         // 0.6 s before the victory animation and another 1.4 s before upload, 2 s in all at speed
         // 1.
@@ -471,7 +471,7 @@ public class GameController : MonoBehaviour
         param["block"] = _blockly;
         param["behavior"] = _behavior;
         param["blocks"] = _json;
-        param["tasks"] = MathTool.PickData(_id);
+        param["tasks"] = MathTool.PickData(_taskIds);
         Debug.Log(param["blocks"].ToString());
 
          // On success the "coin" field must parse as an int. It is added to the balance and also
@@ -482,7 +482,7 @@ public class GameController : MonoBehaviour
                  Debug.Log("success " + text);
                  var result = LitJson.JsonMapper.ToObject(text);
                  SingletonTemplate<CoinManager>.Instance.GainCoin(int.Parse(result["coin"].ToString()));
-                 SingletonTemplate<SectionManager>.Instance.UpdataLevelStatus(GameConfig.currentLevel, _id.ToArray());
+                 SingletonTemplate<SectionManager>.Instance.UpdataLevelStatus(GameConfig.currentLevel, _taskIds.ToArray());
                  SingletonTemplate<ShopManager>.Instance.UnlockSectionSkin();
                  telteNia.GameSceneManager.LoadScene("result", new ResultRequireModel(GameConfig.currentLevel,
                     WorkspaceManager.Instance.TaskPanel.GetShowTitiles(),int.Parse(result["coin"].ToString())
@@ -496,7 +496,7 @@ public class GameController : MonoBehaviour
                  AlertViewManagerExtension.SetCanClose(AlertViewManagerExtension.SetCanvas(AlertViewManager.ShowConfirmView(SingletonTemplate<LanguageManager>.Instance.Get(164),
                      () =>
                      {
-                         StartCoroutine(GoResult(_json, _action, _blockly, _behavior,_id));
+                         StartCoroutine(GoResult(_json, _action, _blockly, _behavior,_taskIds));
                      }, () =>
                      {
                          telteNia.GameSceneManager.LoadScene("home", null);

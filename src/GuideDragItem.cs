@@ -13,7 +13,7 @@ public class GuideDragItem : GuideBaseItem
     public int m_step;
     GameObject targetObject;
     RectTransform rectTransform;
-    private Tween m_t;
+    private Tween handTween;
 
     void Start()
     {
@@ -60,8 +60,8 @@ public class GuideDragItem : GuideBaseItem
 
         // The tween is built once per show and reused with DORestart; it starts from the hand's
         // position when it is built, so a loop left from an earlier step is dropped first.
-        m_t?.Kill();
-        m_t = rectTransform.DOLocalMoveX(DragHand.localPosition.x + 150, 1).SetEase(Ease.InOutQuart).SetAutoKill(false).OnComplete(AnimationComplete);
+        handTween?.Kill();
+        handTween = rectTransform.DOLocalMoveX(DragHand.localPosition.x + 150, 1).SetEase(Ease.InOutQuart).SetAutoKill(false).OnComplete(AnimationComplete);
     }
 
 
@@ -82,7 +82,7 @@ public class GuideDragItem : GuideBaseItem
         {
             rectTransform.DORewind(true);
             rectTransform.DOKill();
-            m_t = null;
+            handTween = null;
         }
     }
     public void HideButtonIcon()

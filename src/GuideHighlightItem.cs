@@ -34,7 +34,7 @@ public class GuideHighlightItem : GuideBaseItem
         }
     }
 
-    public void show(string HighlightType,bool isBlock)
+    public void show(string targetName,bool isBlock)
     {
         Vector2 viewPos;
         viewPos = new Vector2();
@@ -43,11 +43,11 @@ public class GuideHighlightItem : GuideBaseItem
         {
             // Block targets go through MathTool; UI targets go through the canvas conversion
             // below.
-            Vector3 worldPos = GameObject.Find(HighlightType).transform.position;
+            Vector3 worldPos = GameObject.Find(targetName).transform.position;
             viewPos = MathTool.GetTargetScreenPos(WorkspaceManager.Instance.BlocklyRootCanvasRect, worldPos);
         }else
         {
-            GameObject gameObject = GameObject.Find(HighlightType);
+            GameObject gameObject = GameObject.Find(targetName);
             RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
             Canvas canvas =WorkspaceManager.Instance.BlocklyRootCanvasCanvas;
 

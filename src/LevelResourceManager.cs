@@ -85,11 +85,11 @@ public class LevelResourceManager : MonoBehaviour {
 	}
 
 	public GameObject CreateCharacterObject(string name, GameObject content, Vector3 position, int rotate) {
-		GameObject eventObject = Instantiate(characterPrefab);
-		eventObject.transform.SetParent(content.transform, false);
-		eventObject.transform.localPosition = new Vector3(position.x, position.y, position.z);
-		eventObject.transform.localEulerAngles = new Vector3(0, rotate, 0);
-		return eventObject;
+		GameObject characterObject = Instantiate(characterPrefab);
+		characterObject.transform.SetParent(content.transform, false);
+		characterObject.transform.localPosition = new Vector3(position.x, position.y, position.z);
+		characterObject.transform.localEulerAngles = new Vector3(0, rotate, 0);
+		return characterObject;
 	}
 	public GameObject CreateBlockObject(string name, GameObject content, Vector3 position, int rotate) {
 		// This is checked before stripping "Block_", which would otherwise leave a "Stuff_" name

@@ -91,8 +91,8 @@ public class ScrollSelect : MonoBehaviour {
         currentSelection = option;
         // The option text is parsed as a name or number of MapModel.Type and cast to int; it
         // throws if the text is neither.
-        int num = (int)Enum.Parse(typeof(MapModel.Type), option);
-        parentItem.updateRepeatTime(num);
+        int times = (int)Enum.Parse(typeof(MapModel.Type), option);
+        parentItem.updateRepeatTime(times);
     }
 
     public void showOptions(RepeatItem parent) {

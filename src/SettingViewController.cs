@@ -32,9 +32,9 @@ public class SettingViewController : MonoBehaviour
         musicToggle.transform.Find("Background/Image").GetComponent<Image>().sprite =SingletonTemplate<AudioManager>.Instance.IsMusicOn()? musicNormal : musicDiabale;
         audioToggle.transform.Find("Background/Image").GetComponent<Image>().sprite = SingletonTemplate<AudioManager>.Instance.IsSoundOn()? audioNormal : audioDiabale;
 
-        musicToggle.onValueChanged.AddListener(delegate(bool arg0) {
-            musicToggle.transform.Find("Background/Image").GetComponent<Image>().sprite = arg0 ? musicNormal : musicDiabale;
-            if (arg0 == true)
+        musicToggle.onValueChanged.AddListener(delegate(bool isOn) {
+            musicToggle.transform.Find("Background/Image").GetComponent<Image>().sprite = isOn ? musicNormal : musicDiabale;
+            if (isOn == true)
             {   
                 AlertViewManager.ShowToast(SingletonTemplate<LanguageManager>.Instance.Get(62), "Canvas");
                 SingletonTemplate<AudioManager>.Instance.SettingPlayMusic();
@@ -45,9 +45,9 @@ public class SettingViewController : MonoBehaviour
                 
 
         });
-        audioToggle.onValueChanged.AddListener(delegate(bool arg0) {
-            audioToggle.transform.Find("Background/Image").GetComponent<Image>().sprite = arg0 ? audioNormal : audioDiabale;
-            if (arg0 == true)
+        audioToggle.onValueChanged.AddListener(delegate(bool isOn) {
+            audioToggle.transform.Find("Background/Image").GetComponent<Image>().sprite = isOn ? audioNormal : audioDiabale;
+            if (isOn == true)
             {
                 AlertViewManager.ShowToast(SingletonTemplate<LanguageManager>.Instance.Get(62), "Canvas");
                 SingletonTemplate<AudioManager>.Instance.SettingPlaySound();

@@ -180,9 +180,9 @@ public class ToolboxPanel : MonoBehaviour
     }
     
 
-    private void AddBlock(BlocklyItem blockToAdd, CodePanel toolboxList) {
+    private void AddBlock(BlocklyItem blockToAdd, CodePanel targetCodePanel) {
         BlocklyItem newItem = createNewBlock(blockToAdd);
-        toolboxList.blockList.Add(newItem);
+        targetCodePanel.blockList.Add(newItem);
         if(AudioManager.Instance.IsSoundOn()){
           audioController.BlockClick();
         }

@@ -111,8 +111,8 @@ public class nShopScene : MonoBehaviour
             //移除对象
             telteNia.GameSceneManager.RemoveSceneObject();
             //模拟事件
-            spriteButtons[11].HandlerButton();
-            spriteButtons[11].messages[0].GetComponent<SkinCell>().HandlerButton();
+            spriteButtons[(int)GameManager.Character.BCM].HandlerButton();
+            spriteButtons[(int)GameManager.Character.BCM].messages[0].GetComponent<SkinCell>().HandlerButton();
 
             // Picks the character, then its first skin cell, then refreshes the buttons; the guide
             // panel then goes on top under "Canvas".
@@ -134,10 +134,10 @@ public class nShopScene : MonoBehaviour
     {
         // Destroy is deferred until the end of the frame, so the children stay in place while this
         // index loop runs.
-        int num = stumps.transform.childCount;
-        if (num > 0)
+        int childCount = stumps.transform.childCount;
+        if (childCount > 0)
         {
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < childCount; i++)
             {
                 Destroy(stumps.transform.GetChild(i).gameObject);
             }
@@ -175,24 +175,24 @@ public class nShopScene : MonoBehaviour
     //语言切换
     public  void  LanguageSwitch()
     {
-        GameManager.Language  LL = SingletonTemplate<GameManager>.Instance.SelectLanguage;
+        GameManager.Language  language = SingletonTemplate<GameManager>.Instance.SelectLanguage;
 
-        Dictionary<int , SkinModel>  ss = SingletonTemplate<ShopManager>.Instance.SkinIndex;
+        Dictionary<int , SkinModel>  skinIndex = SingletonTemplate<ShopManager>.Instance.SkinIndex;
 
         // Copies the localized text into the shared display fields; other languages leave them as
         // they were.
-        if (LL==GameManager.Language.Chinese)
+        if (language==GameManager.Language.Chinese)
         {
-            foreach (var item in ss)
+            foreach (var item in skinIndex)
             {
                 item.Value.name = item.Value.nameCH;
                 item.Value.intro = item.Value.descCH;
                 item.Value.getWay = item.Value.unlockDescCH;
             }
         }
-        else if (LL == GameManager.Language.English)
+        else if (language == GameManager.Language.English)
         {
-            foreach (var item in ss)
+            foreach (var item in skinIndex)
             {
                 item.Value.name = item.Value.nameEN;
                 item.Value.intro = item.Value.descEN;

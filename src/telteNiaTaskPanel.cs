@@ -109,20 +109,20 @@ public class telteNiaTaskPanel : MonoBehaviour
 
             missionRule tempMr = new missionRule();
             // The condition must be a two-character operator followed by an integer, e.g. "<=12"
-            // gives flag "<=" and Count 12. A string shorter than two characters, or a tail that
-            // is not a number, throws.
-            string flag = m_curtasks[i].condition.Substring(0, 2);
-            int temp = int.Parse(m_curtasks[i].condition.Substring(2));
+            // gives comparison "<=" and Count 12. A string shorter than two characters, or a tail
+            // that is not a number, throws.
+            string comparison = m_curtasks[i].condition.Substring(0, 2);
+            int targetCount = int.Parse(m_curtasks[i].condition.Substring(2));
             int param = m_curtasks[i].param;
 
-            tempMr.Count = temp;
+            tempMr.Count = targetCount;
             // If the type or operator is not recognised, DataType and conditionType keep their
             // default of 0 (== check). If param is not recognised, key stays null.
             switch(m_curtasks[i].type)
             {
                 case 1:
                     tempMr.DataType = 0;
-                    switch(flag)
+                    switch(comparison)
                     {
                         case ">=":
                             tempMr.conditionType = 2;
@@ -158,7 +158,7 @@ public class telteNiaTaskPanel : MonoBehaviour
 
                 case 2:
                     tempMr.DataType = 2;
-                    switch(flag)
+                    switch(comparison)
                     {
                         case ">=":
                             tempMr.conditionType = 2;
@@ -198,7 +198,7 @@ public class telteNiaTaskPanel : MonoBehaviour
 
                 case 3:
                     tempMr.DataType = 1;
-                    switch(flag)
+                    switch(comparison)
                     {
                         case ">=":
                             tempMr.conditionType = 2;
@@ -311,10 +311,10 @@ public class telteNiaTaskPanel : MonoBehaviour
                 
             JsonData jsonData =
                     JsonMapper.ToObject(WorkspaceManager.Instance.BlockDataController.CurCounts[m_curMrArr[i].DataType]);
-            int Count = 0;//getValue
+            int currentCount = 0;//getValue
             if(m_curMrArr[i].key!="-1")
             {
-                Count = (int)jsonData[m_curMrArr[i].key];
+                currentCount = (int)jsonData[m_curMrArr[i].key];
             }
             else
             {
@@ -322,7 +322,7 @@ public class telteNiaTaskPanel : MonoBehaviour
                 // counts toward the total.
                 for (int j = 0; j < jsonData.Count; j++)
                 {
-                    Count += (int) jsonData[j];
+                    currentCount += (int) jsonData[j];
                 }
             }
             taskTitles.Add(m_curtasks[i]);
@@ -331,7 +331,7 @@ public class telteNiaTaskPanel : MonoBehaviour
             switch (m_curMrArr[i].conditionType)
             {
                 case 0:
-                    if (Count == m_curMrArr[i].Count)
+                    if (currentCount == m_curMrArr[i].Count)
                     {
                         taskTexts[i].color = colors[1];
                         taskDeleteLines[i].gameObject.SetActive(true);
@@ -339,7 +339,7 @@ public class telteNiaTaskPanel : MonoBehaviour
                     }
                     break;
                 case 1:
-                    if (Count <= m_curMrArr[i].Count)
+                    if (currentCount <= m_curMrArr[i].Count)
                     {
                         taskTexts[i].color = colors[1];
                         taskDeleteLines[i].gameObject.SetActive(true);
@@ -347,7 +347,7 @@ public class telteNiaTaskPanel : MonoBehaviour
                    }
                     break;
                 case 2:
-                    if (Count >= m_curMrArr[i].Count)
+                    if (currentCount >= m_curMrArr[i].Count)
                     {
                         taskTexts[i].color = colors[1];
                         taskDeleteLines[i].gameObject.SetActive(true);

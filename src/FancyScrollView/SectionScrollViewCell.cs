@@ -78,7 +78,7 @@ namespace FancyScrollView
 
                 // Uses the state stored by the last UpdateUI, so a locked card stays dimmed even
                 // when centred.
-                if (state == 1)
+                if (state == (int)SectionState.Locked)
                 {
                     BGIMG.color = new Color32(255, 255, 255, 100);
                 }
@@ -94,7 +94,7 @@ namespace FancyScrollView
             switch (itemData.state)
             {
 
-                case 1:
+                case (int)SectionState.Locked:
                     button.interactable = false;
                     LockIMG.enabled = true;
                     lockText.SetActive(true);
@@ -111,13 +111,13 @@ namespace FancyScrollView
                     
                     starWrap.SetActive(false);
                     break;
-                case 2:
+                case (int)SectionState.Opened:
                     button.interactable = true;
                     LockIMG.enabled = false;
                     lockText.SetActive(false);
                     starWrap.SetActive(true);
                     break;
-                case 3:
+                case (int)SectionState.Finished:
                     button.interactable = true;
                     LockIMG.enabled = false;
                     lockText.SetActive(false);
@@ -153,14 +153,14 @@ namespace FancyScrollView
             {
                 GameObject.Find("MenuController").GetComponent<MenuController>().HandleUpdateSectionIndex(id-1);
             }else{
-            SingletonTemplate<GameManager>.Instance.currentSection = (int)id;
-            StartCoroutine(WaitAndPrint(0.3f));
+            SingletonTemplate<GameManager>.Instance.currentSection = id;
+            StartCoroutine(WaitAndLoadMap(0.3f));
             }
         }
         /// <summary>
         /// Stops without loading if the card is disabled before the wait ends.
         /// </summary>
-        IEnumerator WaitAndPrint(float waitTime)
+        IEnumerator WaitAndLoadMap(float waitTime)
         {
             yield return new WaitForSeconds(waitTime);
             telteNia.GameSceneManager.LoadScene("map", null);

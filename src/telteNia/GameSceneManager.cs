@@ -73,12 +73,12 @@ namespace telteNia
             gobj.name = "Fader";
             gobj.AddComponent<Fader>();
 
-            Fader a = gobj.GetComponent<Fader>();
+            Fader fader = gobj.GetComponent<Fader>();
 
-            a.fadeDamp = 5.0f;
-            a.fadeScene = scene;
-            a.fadeColor = Color.black;
-            a.start = true;
+            fader.fadeDamp = 5.0f;
+            fader.fadeScene = scene;
+            fader.fadeColor = Color.black;
+            fader.start = true;
         }
 
         public void LoadNewSceneSync(string sceneName)
