@@ -257,7 +257,7 @@ public class BuilderController : MonoBehaviour
 			var type = fname[0].ToUpper();
 
 			GameObject cell = null;
-			MapModel temp2 = null;
+			MapModel newModel = null;
 
             // A null below (empty or out of range) is allowed, so blocks and events can sit on the
             // bottom layer.
@@ -276,7 +276,7 @@ public class BuilderController : MonoBehaviour
                     Debug.Log("找不到物品");
                     return false;
                 }
-                temp2 = MapModel.Init(pos, rotateY, name, cell);
+                newModel = MapModel.Init(pos, rotateY, name, cell);
             }
 			else if (type == "EVENT")
 			{
@@ -297,9 +297,9 @@ public class BuilderController : MonoBehaviour
 					Debug.Log("找不到物品");
 					return false;
 				}
-				temp2 = MapModel.Init(pos, rotateY, name, cell);
+				newModel = MapModel.Init(pos, rotateY, name, cell);
 
-				if (temp2.type == MapModel.Type.Transfer)
+				if (newModel.type == MapModel.Type.Transfer)
 				{
 					// The third name part is the 1-based teleporter number. A non-number, or one
 					// outside 1..8, throws and the placement returns false.
@@ -317,8 +317,8 @@ public class BuilderController : MonoBehaviour
                         if (eventTransfers[num - 1 + partnerOffset] != new Vector3(-1, -1, -1))
                         {
                             var otherModel = GetMapModel(eventTransfers[num - 1 + partnerOffset]);
-                            temp2.relation = otherModel.position;
-                            otherModel.relation = temp2.position;
+                            newModel.relation = otherModel.position;
+                            otherModel.relation = newModel.position;
                         }
                     }
                     catch (Exception e)
@@ -332,24 +332,24 @@ public class BuilderController : MonoBehaviour
 
             // End pieces appear without the drop-in animation.
             if(delayInstantiate 
-            && temp2.type != MapModel.Type.End)
+            && newModel.type != MapModel.Type.End)
 			{
 				PlayAnimation(cell);
 			}
 
             if (tempModel)
             {
-                tempCells[(int)pos.x, (int)pos.y, (int)pos.z] = temp2;
-                temp2.cell.name = "temp";
+                tempCells[(int)pos.x, (int)pos.y, (int)pos.z] = newModel;
+                newModel.cell.name = "temp";
             }
             else
             {
-                cells[(int)pos.x, (int)pos.y, (int)pos.z] = temp2;
+                cells[(int)pos.x, (int)pos.y, (int)pos.z] = newModel;
             }
 
             // Placing a Chip or End changes whether End pieces are open, so their state is
             // recomputed.
-            if(temp2.type == MapModel.Type.Chip || temp2.type == MapModel.Type.End)
+            if(newModel.type == MapModel.Type.Chip || newModel.type == MapModel.Type.End)
                 UpdateEndState();
 		}
 		catch (System.Exception ex)
