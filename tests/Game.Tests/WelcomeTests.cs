@@ -207,9 +207,9 @@ public class WelcomeTests : GameTest
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // The welcome scene, other branches: after a logout (scene object "true", texts already loaded) the login view
-    // opens at once and the welcome-back toast is held back; a version below the server's minimum
-    // gets a dialog that can't be closed.
+    // The welcome scene, other branches: after a logout (scene object "true", texts already
+    // loaded) the login view opens at once and the welcome-back toast is held back; a version
+    // below the server's minimum gets a dialog that can't be closed.
     [Fact]
     public void OldVersionMustUpdateAndLoginOpensAtOnce()
     {
